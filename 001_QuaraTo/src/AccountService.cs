@@ -1,0 +1,332 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using QuaraTo.Dtos;
+
+namespace QuaraTo
+{
+    public class AccountService : IAccountService, IDisposable
+    {
+        public async Task<JObject> LoginAsync(string username, string password, CancellationToken cancellationToken)
+        {
+            var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/login";
+
+            using (var handler = new ModernHttpClient.NativeMessageHandler())
+            {
+                using (var client = new HttpClient(handler))
+                {
+                    var uri = string.Format("{0}?username={1}&password={2}", apiCall, System.Web.HttpUtility.UrlEncode(username), System.Web.HttpUtility.UrlEncode(password));
+                    try
+                    {
+                        using (var response = await client.GetAsync(uri, cancellationToken).ConfigureAwait(false))
+                        {
+                            var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                            return result;
+                        }
+                    }
+                    catch (OperationCanceledException ocEx)
+                    {
+                    }
+                    catch (Exception ex)
+                    {
+                        // ignore as we may not have any respones at all
+                        Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        public async Task<JObject> LoginWithAsync(AppleLoginModel login, CancellationToken cancellationToken)
+        {
+            var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/loginWith";
+
+            using (var handler = new ModernHttpClient.NativeMessageHandler())
+            {
+                var cookies = new CookieContainer();
+                handler.CookieContainer = cookies;
+
+                using (var client = new HttpClient(handler))
+                {
+                    var c = string.Format("{0}?provider={1}&token={2}&secret={2}&username={3}&access_token={4}&refresh_token={5}&id_token={6}&email={7}", apiCall, login.Provider, login.Username, System.Web.HttpUtility.UrlEncode(login.Secret), 
+                        login.Token.AccessToken, login.Token.RefreshToken, login.Token.IDToken, System.Web.HttpUtility.UrlEncode(login.Token.Email));
+                    try
+                    {
+                        using (var response = await client.GetAsync(c, cancellationToken).ConfigureAwait(false))
+                        {
+                            var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                            return result;
+                        }
+                    }
+                    catch (OperationCanceledException ocEx)
+                    {
+                        // ignore as we may not have any respones at all
+                    }
+                    catch (Exception ex)
+                    {
+                        // ignore as we may not have any respones at all
+                        Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        public async Task<JObject> LoginWithAsync(string provider, string token, string secret, CancellationToken cancellationToken)
+        {
+            var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/loginWith";
+
+            using (var handler = new ModernHttpClient.NativeMessageHandler())
+            {
+                var cookies = new CookieContainer();
+                handler.CookieContainer = cookies;
+
+                using (var client = new HttpClient(handler))
+                {
+                    var c = string.Format("{0}?provider={1}&token={2}&secret={3}", apiCall, provider, token, secret);
+                    try
+                    {
+                        using (var response = await client.GetAsync(c, cancellationToken).ConfigureAwait(false))
+                        {
+                            var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                            return result;
+                        }
+                    }
+                    catch (OperationCanceledException ocEx)
+                    {
+                        // ignore as we may not have any respones at all
+                    }
+                    catch (Exception ex)
+                    {
+                        // ignore as we may not have any respones at all
+                        Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        public Task LogoffAsync(CancellationToken cancellationToken)
+        {
+            return Task.Factory.StartNew(() =>
+            {
+                // sleep for a specified period of time to simulate web service call
+                Task.Delay(2000).Wait();
+            });
+        }
+
+        public async Task<JObject> PutRegisterAsyncNO(ProfileDetailDto newProfile, CancellationToken cancellationToken)
+        {
+            using (var handler = new ModernHttpClient.NativeMessageHandler())
+            {
+                handler.UseProxy = QuaraToApp.UseProxy;
+                using (var client = new HttpClient(handler))
+                {
+                    try
+                    {
+                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/register";
+                        var uri = string.Format("{0}", apiCall);
+                        var obj = Newtonsoft.Json.Linq.JToken.FromObject(newProfile);
+
+                        client.DefaultRequestHeaders.ExpectContinue = false;
+                        client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
+                        var content = new StringContent(obj.ToString(), System.Text.Encoding.UTF8, "application/json");
+                        using (var response = await client.PutAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        {
+                            if (response.IsSuccessStatusCode)
+                            {
+                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                                return result;
+                            }
+                        }
+                    }
+                    catch (OperationCanceledException ocEx)
+                    {
+                        // ignore as we may not have any respones at all
+                    }
+                    catch (Exception ex)
+                    {
+                        // ignore as we may not have any respones at all
+                        Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        public async Task<JObject> PutRegisterAsync(string username, string password, string firstName, string lastName, string emailAddress, CancellationToken cancellationToken)
+        {
+            using (var handler = new ModernHttpClient.NativeMessageHandler())
+            {
+                handler.UseProxy = QuaraToApp.UseProxy;
+                using (var client = new HttpClient(handler))
+                {
+                    try
+                    {
+                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/register";
+                        var uri = string.Format("{0}", apiCall);
+
+                        var payload = Newtonsoft.Json.Linq.JToken.FromObject(new { username, password, lastName, firstName, emailAddress });
+
+                        client.DefaultRequestHeaders.ExpectContinue = false;
+                        client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
+                        var content = new StringContent(payload.ToString(), System.Text.Encoding.UTF8, "application/json");
+                        using (var response = await client.PutAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        {
+                            if (response.IsSuccessStatusCode)
+                            {
+                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                                return result;
+                            }
+                        }
+                    }
+                    catch (OperationCanceledException ocEx)
+                    {
+                        // ignore as we may not have any respones at all
+                    }
+                    catch (Exception ex)
+                    {
+                        // ignore as we may not have any respones at all
+                        Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        public async Task<JObject> PutRegisterWithAsync(string provider, string token, string secret, string username, string firstName, string lastName, string emailAddress, CancellationToken cancellationToken)
+        {
+            using (var handler = new ModernHttpClient.NativeMessageHandler())
+            {
+                using (var client = new HttpClient(handler))
+                {
+                    try
+                    {
+                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/registerWith";
+                        var uri = string.Format("{0}", apiCall);
+
+                        var payload = Newtonsoft.Json.Linq.JToken.FromObject(new { provider, token, secret, username, lastName, firstName, emailAddress });
+
+                        var content = new StringContent(payload.ToString(), System.Text.Encoding.UTF8, "application/json");
+                        using (var response = await client.PutAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        {
+                            if (response.IsSuccessStatusCode)
+                            {
+                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                                return result;
+                            }
+                        }
+                    }
+                    catch (OperationCanceledException ocEx)
+                    {
+                        // ignore as we may not have any respones at all
+                    }
+                    catch (Exception ex)
+                    {
+                        // ignore as we may not have any respones at all
+                        Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        public async Task<JObject> ChangePasswordAsync(string bearer_access_token, string oldpassword, string newpassword, CancellationToken cancellationToken)
+        {
+            using (var handler = new ModernHttpClient.NativeMessageHandler())
+            {
+                using (var client = new HttpClient(handler))
+                {
+                    try
+                    {
+                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/changepassword";
+                        var uri = string.Format("{0}?oldpassword={1}&newpassword={2}", apiCall, System.Web.HttpUtility.UrlEncode(oldpassword), System.Web.HttpUtility.UrlEncode(newpassword));
+                        var content = new StringContent("", System.Text.Encoding.UTF8, "application/json");
+                        client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", bearer_access_token);
+                        using (var response = await client.PostAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        {
+                            if (response.IsSuccessStatusCode)
+                            {
+                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                                return result;
+                            }
+                        }
+                    }
+                    catch (OperationCanceledException ocEx)
+                    {
+                        // ignore as we may not have any respones at all
+                    }
+                    catch (Exception ex)
+                    {
+                        // ignore as we may not have any respones at all
+                        Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        public async Task<JObject> RecoverAsync(string emailAddress, CancellationToken cancellationToken)
+        {
+            using (var handler = new ModernHttpClient.NativeMessageHandler())
+            {
+                handler.UseProxy = QuaraToApp.UseProxy;
+                var cookies = new CookieContainer();
+                handler.CookieContainer = cookies;
+                using (var client = new HttpClient(handler))
+                {
+                    try
+                    {
+                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/recover";
+                        var uri = string.Format("{0}", apiCall);
+
+                        var obj = Newtonsoft.Json.Linq.JToken.FromObject(new { emailAddress });
+                        var content = new StringContent(obj.ToString(), System.Text.Encoding.UTF8, "application/json");
+                        using (var response = await client.PostAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        {
+                            if (response.IsSuccessStatusCode)
+                            {
+                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                                return result;
+                            }
+                        }
+                    }
+                    catch (OperationCanceledException ocEx)
+                    {
+                        // ignore as we may not have any respones at all
+                    }
+                    catch (Exception ex)
+                    {
+                        // ignore as we may not have any respones at all
+                        Plugin.GoogleAnalytics.GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    }
+                }
+            }
+
+            return null;
+        }
+     
+        public void Dispose()
+        {
+
+        }
+    }
+}

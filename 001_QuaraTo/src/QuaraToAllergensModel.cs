@@ -1,0 +1,84 @@
+using System;
+using System.Net.Http;
+ 
+using Xamarin.Forms;
+using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using QuaraTo;
+
+namespace QuaraTo {
+    /// <summary>
+    /// Holds every allergen and the subset shown to the user.
+    /// </summary>
+    public class QuaraToAllergensModel {
+        private IAllergenService _allergenSvc;
+
+        public ObservableCollection<AllergenModel> DisplayAllergens { get; set; }
+        public ObservableCollection<AllergenModel> AllAllergens { get; set; }
+
+        public QuaraToAllergensModel()
+        {
+            DisplayAllergens = new ObservableCollection<AllergenModel>();
+            AllAllergens = new ObservableCollection<AllergenModel>();
+            _allergenSvc = Resolver.Resolve<IAllergenService>();
+        }
+
+        public async Task Setup(ObservableCollection<AllergenModel> allergensList)
+        {
+            // ContinueWith runs once the service call ends; awaiting it means the lists below are
+            // filled only afterwards.
+            await _allergenSvc.GetAllergensAsync("").ContinueWith(allergens =>
+            {
+                // Result is read only when the task neither faulted nor was cancelled, because
+                // reading it then would throw.
+                if (!allergens.IsFaulted && !allergens.IsCanceled && allergens != null && allergens.Result != null)
+                {
+                
+                    var jsonObject = allergens.Result as JObject;
+                    // If the first message's severity starts with "error", in any case,
+                    // deserialization is skipped.
+                    if(jsonObject != null && jsonObject["messages"] != null && jsonObject["messages"][0] != null && jsonObject["messages"][0]["severity"] != null && ((string)jsonObject["messages"][0]["severity"]).ToLower().StartsWith("error") == true)
+                    {
+                        //we do nothing because we will get a severity of error at some timesand we know how to handle it
+                    }
+                    else
+                    {
+                        if (!string.IsNullOrWhiteSpace(jsonObject.ToString()))
+                        {
+                            _ = Task.Run<AllergenDto>(() =>
+                            {
+                                return JsonConvert.DeserializeObject<AllergenDto>(jsonObject.ToString(),
+                                         new JsonSerializerSettings
+                                         {
+                                             Error = (sender, args) =>
+                                             {
+                                                 // Deserialization errors are marked handled, so bad
+                                                 // fields are skipped instead of throwing.
+                                                 args.ErrorContext.Handled = true;
+                                             }
+                                         });
+                            }).Result;
+                        }
+                    }
+
+                    
+                }
+            });
+
+            // Both lists are filled from the passed-in list without clearing them first, so a
+            // second call adds duplicates.
+            foreach (AllergenModel d in allergensList)
+            {
+                AllAllergens.Add(d);
+                // Order 999999 keeps an allergen in AllAllergens but leaves it out of
+                // DisplayAllergens.
+                if (d.order != 999999)
+                {
+                    DisplayAllergens.Add(d);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace QuaraTo
+{
+    /// <summary>
+    /// Has no members; instances carry no data.
+    /// </summary>
+    public class QuaraToUserProfileModel
+    {
+        public QuaraToUserProfileModel()
+        {
+        }
+    }
+}
