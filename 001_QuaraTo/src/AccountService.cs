@@ -12,7 +12,7 @@ namespace QuaraTo
     {
         public async Task<JObject> LoginAsync(string username, string password, CancellationToken cancellationToken)
         {
-            var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/login";
+            var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/login";
 
             using (var handler = new ModernHttpClient.NativeMessageHandler())
             {
@@ -44,7 +44,7 @@ namespace QuaraTo
 
         public async Task<JObject> LoginWithAsync(AppleLoginModel login, CancellationToken cancellationToken)
         {
-            var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/loginWith";
+            var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/loginWith";
 
             using (var handler = new ModernHttpClient.NativeMessageHandler())
             {
@@ -81,7 +81,7 @@ namespace QuaraTo
 
         public async Task<JObject> LoginWithAsync(string provider, string token, string secret, CancellationToken cancellationToken)
         {
-            var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/loginWith";
+            var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/loginWith";
 
             using (var handler = new ModernHttpClient.NativeMessageHandler())
             {
@@ -133,7 +133,7 @@ namespace QuaraTo
                 {
                     try
                     {
-                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/register";
+                        var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/register";
                         var uri = string.Format("{0}", apiCall);
                         var obj = Newtonsoft.Json.Linq.JToken.FromObject(newProfile);
 
@@ -174,7 +174,7 @@ namespace QuaraTo
                 {
                     try
                     {
-                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/register";
+                        var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/register";
                         var uri = string.Format("{0}", apiCall);
 
                         var payload = Newtonsoft.Json.Linq.JToken.FromObject(new { username, password, lastName, firstName, emailAddress });
@@ -215,7 +215,7 @@ namespace QuaraTo
                 {
                     try
                     {
-                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/registerWith";
+                        var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/registerWith";
                         var uri = string.Format("{0}", apiCall);
 
                         var payload = Newtonsoft.Json.Linq.JToken.FromObject(new { provider, token, secret, username, lastName, firstName, emailAddress });
@@ -254,7 +254,7 @@ namespace QuaraTo
                 {
                     try
                     {
-                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/changepassword";
+                        var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/changepassword";
                         var uri = string.Format("{0}?oldpassword={1}&newpassword={2}", apiCall, System.Web.HttpUtility.UrlEncode(oldpassword), System.Web.HttpUtility.UrlEncode(newpassword));
                         var content = new StringContent("", System.Text.Encoding.UTF8, "application/json");
                         client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", bearer_access_token);
@@ -294,7 +294,7 @@ namespace QuaraTo
                 {
                     try
                     {
-                        var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/account/recover";
+                        var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/recover";
                         var uri = string.Format("{0}", apiCall);
 
                         var obj = Newtonsoft.Json.Linq.JToken.FromObject(new { emailAddress });

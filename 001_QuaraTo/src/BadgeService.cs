@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace QuaraTo
@@ -14,7 +15,7 @@ namespace QuaraTo
             {
                 using (var client = new System.Net.Http.HttpClient(handler))
                 {
-                    var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/badges/list";
+                    var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/badges/list";
 
                     try
                     {
@@ -37,6 +38,18 @@ namespace QuaraTo
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Looks the name up in badges/list. Returns {"data": badge} for the badge of that name, or
+        /// null when the list could not be loaded or holds no such badge.
+        /// </summary>
+        public async Task<JObject> GetBadgeByNameAsync(string name)
+        {
+            var allBadges = await GetAllBadgesAsync().ConfigureAwait(false);
+            var badge = (allBadges?["data"] as JArray)?.FirstOrDefault(x => (string)x["name"] == name);
+
+            return badge == null ? null : new JObject { ["data"] = badge.DeepClone() };
         }
     }
 }

@@ -180,7 +180,7 @@ namespace QuaraTo
 								ReviewerId = review.reviewerId,
 								ReviewerLocation = review.reviewerLocation,
 								ReviewerUserName = review.reviewerUsername,
-								ProfileImage = $"https://{QuaraToApp.UrlApiSubDomain}.dining-guide.example" + "/api/v1/profile/avatar?username=" + review.reviewerUsername + "&dt="+DateTime.Now.ToString(),
+								ProfileImage = QuaraToApp.ApiBaseUrl + "/api/v1/profile/avatar?username=" + review.reviewerUsername + "&dt="+DateTime.Now.ToString(),
 								FollowingUser = followUser,
 								FollowingUserText = followUser ? "Following" : "Follow",
 								ReviewMarkedHelpful = reviewMarkedHelpful,

@@ -16,7 +16,7 @@ namespace QuaraTo
             {
                 using (var client = new System.Net.Http.HttpClient(handler))
                 {
-                    var apiCall = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/allergy/list";
+                    var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/allergy/list";
 
                     try
                     {

@@ -46,7 +46,7 @@ namespace QuaraTo
                 {
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
                 }
-                var url = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/profile";
+                var url = QuaraToApp.ApiBaseUrl + $"/api/v1/profile";
                 var uri = $"{url}{query}";
 
                 try
@@ -86,7 +86,7 @@ namespace QuaraTo
 
             using (var client = new HttpClient(handler))
             {
-                var request = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/profile";
+                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/profile";
                 var uri = $"{request}";
 
                 // Serialized with default settings, so null members go out as explicit JSON nulls,
@@ -121,7 +121,7 @@ namespace QuaraTo
 
             using (var client = new HttpClient(handler))
             {
-                var request = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/profile";
+                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/profile";
                 var uri = $"{request}";
 
                 // Null and default-valued members are left out, so fields like 0, false or null
@@ -164,7 +164,7 @@ namespace QuaraTo
                     return null;
                 }
 
-                var uri = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/profile/addfavoriterestaurant";
+                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/addfavoriterestaurant";
                 var urix = $"{uri}?id={id}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
@@ -203,7 +203,7 @@ namespace QuaraTo
                     return null;
                 }
 
-                var uri = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/profile/removefavoriterestaurant";
+                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/removefavoriterestaurant";
                 var urix = $"{uri}?id={id}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
@@ -241,7 +241,7 @@ namespace QuaraTo
                     return null;
                 }
 
-                var uri = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/profile/follow";
+                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/follow";
                 // The username is put into the URL unescaped.
                 var urix = $"{uri}?username={username}";
 
@@ -280,7 +280,7 @@ namespace QuaraTo
                     return null;
                 }
 
-                var uri = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/profile/unfollow";
+                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/unfollow";
                 var urix = $"{uri}?username={username}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
@@ -322,7 +322,7 @@ namespace QuaraTo
                 {
                     query = $"?username={username}";
                 }
-                var uri = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/profile/avatar";
+                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/avatar";
                 var urix = $"{uri}{query}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);

@@ -176,6 +176,18 @@ namespace QuaraTo
 		public static string UrlApiSubDomain { get; set; }
 
 		/// <summary>
+		/// Gets or sets the base address of the app's server, read once in Init from QUARATO_API_URL;
+		/// unset, it is https://{UrlApiSubDomain}.quarato.example.
+		/// </summary>
+		public static string ApiBaseUrl { get; set; }
+
+		/// <summary>
+		/// Gets or sets the base address of the geocoding service, read once in Init from
+		/// QUARATO_GEOCODE_URL; unset, it is https://maps.googleapis.com.
+		/// </summary>
+		public static string GeocodeBaseUrl { get; set; }
+
+		/// <summary>
 		/// Gets or sets a value indicating whether [go back to current flow].
 		/// </summary>
 		/// <value><c>true</c> if [go back to current flow]; otherwise, <c>false</c>.</value>
@@ -200,7 +212,7 @@ namespace QuaraTo
 				typeof(Analytics), typeof (Crashes));
 
 			// Init must run before the main page is built: SetupPreferences builds BaseUrl from
-			// UrlApiSubDomain, which is only set here.
+			// ApiBaseUrl, which is only set here.
 			Init ();
 
 			// InitServices contains no await, so all four services are resolved before this call
@@ -300,8 +312,7 @@ namespace QuaraTo
 		{
 			if (QuaraToAppSettings == null) {
 				QuaraToAppSettings = new AEAppSettings ();
-				QuaraToAppSettings.BaseUrl = 
-					string.Format ("https://{0}.quarato.example", UrlApiSubDomain);
+				QuaraToAppSettings.BaseUrl = ApiBaseUrl;
 			}
 			QuaraToAppSettings.SkipRegistration = Settings.SkipRegistration;
 			QuaraToAppSettings.BearerAccessToken = Settings.BearerAccessToken;
@@ -414,6 +425,8 @@ namespace QuaraTo
 		{
 			UrlSubDomain = "redirect";
 			UrlApiSubDomain = "redirect-api";
+			ApiBaseUrl = (System.Environment.GetEnvironmentVariable ("QUARATO_API_URL") ?? string.Format ("https://{0}.quarato.example", UrlApiSubDomain)).TrimEnd ('/');
+			GeocodeBaseUrl = (System.Environment.GetEnvironmentVariable ("QUARATO_GEOCODE_URL") ?? "https://maps.googleapis.com").TrimEnd ('/');
 		}
 
 		/// <summary>

@@ -26,7 +26,7 @@ namespace QuaraTo
 
             using (var client = new HttpClient(handler))
             {
-                var request = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/recognition/rewards";
+                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/recognition/rewards";
                 var uri = $"{request}";
 
                 try
@@ -61,7 +61,7 @@ namespace QuaraTo
                 if (string.IsNullOrEmpty(urlThatWasSharedByUser))
                     return null;
 
-                var request = $"https://{QuaraToApp.UrlApiSubDomain}.quarato.com" + $"/api/v1/recognition/share";
+                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/recognition/share";
                 var uri = $"{request}";
 
                 // Builds a body like {"Item":"<url>"}; the property name Item is what goes on the

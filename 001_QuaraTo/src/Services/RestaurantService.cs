@@ -40,7 +40,7 @@ namespace QuaraTo.Services
 
                 using (var client = new HttpClient(handler))
                 {
-                    string url = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/restaurant/query";
+                    string url = QuaraToApp.ApiBaseUrl + "/api/v1/restaurant/query";
 
                     string skipAndTake = String.Format("&skip={0}&take={1}", Skip, Take);
 
@@ -147,7 +147,7 @@ namespace QuaraTo.Services
                 {
                     try
                     {
-                        string url = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/restaurant";
+                        string url = QuaraToApp.ApiBaseUrl + "/api/v1/restaurant";
                         requestUrl = String.Format("{0}?id={1}", url, id);
 
                         using (HttpResponseMessage response = await client.GetAsync(requestUrl, cancellationToken).ConfigureAwait(false))
@@ -201,7 +201,7 @@ namespace QuaraTo.Services
                 {
                     try
                     {
-                        string url = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/restaurant";
+                        string url = QuaraToApp.ApiBaseUrl + "/api/v1/restaurant";
                         requestUrl = String.Format("{0}?id={1}", url, id);
 
                         using (HttpResponseMessage response = await client.GetAsync(requestUrl, cancellationToken).ConfigureAwait(false))
@@ -257,7 +257,7 @@ namespace QuaraTo.Services
                 {
                     try
                     {
-                        string url = string.Format("https://{0}.quarato.example", QuaraToApp.UrlApiSubDomain) + "/api/v1/review";
+                        string url = QuaraToApp.ApiBaseUrl + "/api/v1/review";
 
                         string requestUrl = String.Format("{0}?restaurantid={1}", url, restaurantId);
 
@@ -335,7 +335,7 @@ namespace QuaraTo.Services
                         //   https://developers.google.com/maps/documentation/geocoding/intro#ComponentFiltering
                         // The result is biased so that results within the viewport are preferred.
                         // The result is restricted so that only results within the viewport are returned.
-                        requestUrl = string.Format("https://maps.googleapis.com/maps/api/geocode/json?address="
+                        requestUrl = string.Format(QuaraToApp.GeocodeBaseUrl + "/maps/api/geocode/json?address="
                             + SearchLocation + ",us&key=YOUR_GOOGLE_API_KEY");
 
                         //for Google Search ZipCode turn exact search on
@@ -346,7 +346,7 @@ namespace QuaraTo.Services
                         {
                             // Only zip codes keep the ",us" suffix from the first URL; any other
                             // text is sent as typed.
-                            requestUrl = string.Format("https://maps.googleapis.com/maps/api/geocode/json?address="
+                            requestUrl = string.Format(QuaraToApp.GeocodeBaseUrl + "/maps/api/geocode/json?address="
                                 + SearchLocation + "&key=YOUR_GOOGLE_API_KEY");
                         }
 
