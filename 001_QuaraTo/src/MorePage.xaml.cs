@@ -1,4 +1,4 @@
-using QuaraToApp;
+using static QuaraTo.QuaraToApp;
 using QuaraTo.Constants;
 using Plugin.GoogleAnalytics;
 using Xamarin.Forms;

@@ -12,7 +12,8 @@ namespace QuaraTo
         SearchPage_RestaurantListingsPage,
         SearchPage_RestaurantDetailPage,
         MorePage,
-        RatingsPage
+        RatingsPage,
+        EditUserProfile
     }
 
     /// <summary>

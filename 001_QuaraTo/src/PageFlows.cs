@@ -78,7 +78,7 @@ namespace QuaraTo
             return tcs.Task;
         }
 
-        private System.Threading.Tasks.Task<WhereToGoNext> DisplayEditProfilePageAsync()
+        public System.Threading.Tasks.Task<WhereToGoNext> DisplayEditProfilePageAsync()
         {
             System.Threading.Tasks.TaskCompletionSource<WhereToGoNext> tcs = new System.Threading.Tasks.TaskCompletionSource<WhereToGoNext>();
             QuaraToApp.LostOurNav.PushModalAsync<RegisterUserViewModel>((vm, page) => { vm.TaskCompletionSource = tcs; }, true);

@@ -1,7 +1,7 @@
 using System;
 using QuaraTo.Base;
 using QuaraTo.Constants;
-using QuaraToApp;
+using static QuaraTo.QuaraToApp;
 using Microsoft.AppCenter.Crashes;
 using Plugin.GoogleAnalytics;
 using Xamarin.Forms;

@@ -1,7 +1,7 @@
 using System;
 using QuaraTo.Constants;
 using QuaraTo.Entity;
-using QuaraToApp;
+using static QuaraTo.QuaraToApp;
 using Xamarin.Forms;
 namespace QuaraTo
 {

@@ -65,7 +65,7 @@ namespace QuaraTo
 					var ans = await DisplayAlert("QuaraTo", e.Description, "Login", "Cancel");
 					if (ans)
 					{
-						await PageFlows.DisplayLoginLandingPage(isModal: false);
+						await PageFlows.DisplayLoginLandingPage(returnToCurrentFlow: false);
 					}
 				}
 			};

@@ -485,7 +485,7 @@ namespace QuaraTo
 
 			AEAllergens2 = CommonProfileBindings.SetupBindingsForAllergiesToDisplayOnDarkBackground(QuaraToApp.MySearchAllergens, true);
 
-			CommonProfileBindings.SetupAllergenLayout(this, QuaraToAllergensLayout, searchAllergens: false, null, null);
+			CommonProfileBindings.SetupAllergenLayout(this, QuaraToAllergensLayout, moreAllergensEnabled: false, null, null);
 
 			AllergensAndIntolerancesBackgroundVisibility = true;
 

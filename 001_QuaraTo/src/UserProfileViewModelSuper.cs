@@ -338,8 +338,32 @@ namespace QuaraTo
             return null;
         }
 
-        public void CreateNewAvatar()
+        /// <summary>
+        /// Opens CameraPage; a picture the user uses is resized and set as the avatar to send
+        /// (avatarOption "device"). Cancel closes the page and leaves the avatar as it was.
+        /// </summary>
+        public async void CreateNewAvatar()
         {
+            var tcs = new TaskCompletionSource<AvatarFromDevice>();
+            await QuaraToApp.LostOurNav.PushModalAsync<CameraViewModel>((vm, page) => { vm.TaskCompletionSource = tcs; }, true);
+            var picture = await tcs.Task;
+            await QuaraToApp.LostOurNav.PopModalAsync(true);
+            if (picture?.PictureMediaFileToSet == null)
+                return;
+
+            byte[] data;
+            using (var stream = picture.PictureMediaFileToSet.GetStream())
+            using (var memory = new System.IO.MemoryStream())
+            {
+                stream.CopyTo(memory);
+                data = memory.ToArray();
+            }
+            // The file itself is still as taken, so it is straightened here when the camera page
+            // straightened its preview.
+            var resized = Resolver.Resolve<IImageResize>().ResizeImage(data, picture.PictureMediaFileToSet.Path, picture.AvatarOrientation == AvatarOrientation.Fix, 400, 400);
+            AvatarContentType = "image/jpeg";
+            AvatarOption = "device";
+            Avatar = Convert.ToBase64String(resized);
         }
 
         public RestaurantViewModel GetRestaurantById(string id)

@@ -1,0 +1,183 @@
+using System;
+using QuaraTo.Models;
+using System.Threading;
+using System.Threading.Tasks;
+using QuaraTo.Pages.Login;
+using Plugin.GoogleAnalytics;
+using Xamarin.Forms;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
+using Xamarin.Essentials;
+
+namespace QuaraTo
+{
+    /// <summary>
+    /// Waits for the result of the Twitter OAuth flow, sent through MessagingCenter, and reports
+    /// the next step as a WhereToGoNextForSocialFlow.
+    /// </summary>
+    [ViewType(typeof(TwitterLoginPage))]
+    public class TwitterLoginViewModel : ViewModel
+    {
+        /// <summary>
+        /// Gets or sets whether the page is showing for the first time (before the provider's screens).
+        /// </summary>
+        public bool InitialCall { set; get; }
+        /// <summary>
+        /// Gets or sets the landing view model that opened this page.
+        /// </summary>
+        public LoginLandingViewModel CallingView { get; set; }
+        /// <summary>
+        /// Gets or sets the provider's OAuth settings.
+        /// </summary>
+        public OAuthSettings OAuthSettings { get; set; }
+        /// <summary>
+        /// Gets or sets the source completed with the next step of the flow.
+        /// </summary>
+        public TaskCompletionSource<WhereToGoNextForSocialFlow> TaskCompletionSource { get; set; }
+
+        /// <summary>
+        /// Subscribes to the Twitter sign-in results.
+        /// </summary>
+        public TwitterLoginViewModel()
+        {
+            // The subscription is made in the constructor, so it exists before the OAuth page
+            // sends "TwitterLoginCompleted".
+            MessagingCenter.Subscribe<OAuthResponse>(this, "TwitterLoginCompleted", (OAuthResponse oAuth) =>
+            {
+                // On Android only, InitialCall is cleared here so OnViewDisappearing reports
+                // completion when the page closes.
+                Device.OnPlatform(() => { }, () =>
+                {
+                    this.InitialCall = false;
+                }, () => { });
+
+                // Call the helper function which will log in with the info we got from OAuth
+                // and continue the flow accordingly.
+
+                this.CompleteSocialLogin(oAuth).ConfigureAwait(false);
+
+            });
+
+            MessagingCenter.Subscribe<OAuthResponse>(this, "TwitterLoginNotCompleted", (OAuthResponse oAuth) =>
+            {
+                Device.OnPlatform(() => { }, () =>
+                {
+                }, () => { });
+
+
+                // A cancelled OAuth leaves both subscriptions in place; only CompleteSocialLogin
+                // removes them.
+                this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.SocialLoginCancelled, OAuthResponse = null });
+
+
+
+            });
+
+
+        }
+
+        /// <summary>
+        /// Signs in with the provider's token, or asks for registration for an unknown identity.
+        /// </summary>
+        public async Task CompleteSocialLogin(OAuthResponse oauthResponse)
+        {
+               var loginTask = Resolver.Resolve<IAccountService>().LoginWithAsync(oauthResponse.Provider, oauthResponse.AccessToken, oauthResponse.Secret, new CancellationToken(false));
+
+                // Reading Result blocks until the login call finishes, rather than awaiting it.
+                var jsonObj = JOjbectToDtoConverter.ConvertToAccount(loginTask.Result);
+                 if (jsonObj.data != null)
+                {
+                    Settings.BearerAccessToken = jsonObj.data.access_token;
+                    Settings.SkipRegistration = true;
+                    // need to set the local instance of settings too!
+                    QuaraToApp.QuaraToAppSettings.DidJustLogIn = true;
+                    QuaraToApp.QuaraToAppSettings.BearerAccessToken = jsonObj.data.access_token;
+                    QuaraToApp.QuaraToAppSettings.SkipRegistration = true;
+                    await QuaraToApp.LoadUserProfileGlobal();
+
+                    // Unsubscribing on both outcomes stops a later broadcast from driving this
+                    // finished flow again.
+                    MessagingCenter.Unsubscribe<OAuthResponse>(this, "TwitterLoginCompleted");
+                    MessagingCenter.Unsubscribe<OAuthResponse>(this, "TwitterLoginNotCompleted");
+
+                    this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.SocialLoginComplete, OAuthResponse = null });
+
+
+                }
+                else
+                {
+                    var error = jsonObj.messages.Find(x => x.severity == "Error");
+                    MessagingCenter.Unsubscribe<OAuthResponse>(this, "TwitterLoginCompleted");
+                    MessagingCenter.Unsubscribe<OAuthResponse>(this, "TwitterLoginNotCompleted");
+                    // An Error message with no text is taken to mean the social account has no
+                    // user yet, so registration gets the OAuth data; any other failure sets no
+                    // result.
+                    if ((error != null) && (error.message == null))
+                    {
+                        this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.Registration, OAuthResponse = oauthResponse });
+                    }
+                }
+        }
+
+
+
+        /// <summary>
+        /// Clears the social sign-in attempt and reports the page view.
+        /// </summary>
+        public override async void OnViewAppearing()
+        {
+            base.OnViewAppearing();
+
+            // On iOS the first appearance is the OAuth page itself; any later appearance means
+            // that flow is over, so the modal is closed.
+            Device.OnPlatform(() =>
+            {
+                if (!this.InitialCall)
+                {
+                    QuaraToApp.IsSocialLoginAttempt = false;
+                    Navigation.PopModalAsync(true);
+                }
+            }, () =>
+            {
+                QuaraToApp.IsSocialLoginAttempt = false;
+            });
+
+            GoogleAnalytics.Current.Tracker.SendView("TwitterLoginPage");
+        }
+
+        /// <summary>
+        /// Reports completion once the provider's screens are done.
+        /// </summary>
+        public override async void OnViewDisappearing()
+        {
+            base.OnViewDisappearing();
+
+            // On iOS the first disappearance happens when the OAuth page opens, so it only clears
+            // InitialCall; a later one reports completion.
+            Device.OnPlatform(() =>
+            {
+                if (this.InitialCall)
+                {
+                    this.InitialCall = false;
+                }
+                else
+                {
+
+                    this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.SocialLoginComplete, OAuthResponse = null });
+
+                }
+
+            }, () =>
+            {
+
+                if (!this.InitialCall)
+                {
+                    this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.SocialLoginComplete, OAuthResponse = null });
+                }
+
+            }, () => { });
+        }
+
+
+    }
+}
