@@ -270,7 +270,7 @@ namespace QuaraTo
                 Points = model.Points;
                 HelpfulCount = model.HelpfulCount;
                 AllergensList = model.AllergensList;
-                ProfileImage = $"{QuaraToApp.QuaraToAppSettings.BaseUrl}/api/v1/profile/avatar?username={Uri.EscapeDataString(model.Username ?? "")}&dt={DateTime.Now.Ticks}";
+                ProfileImage = $"{QuaraToApp.ApiBaseUrl}/api/v1/profile/avatar?username={Uri.EscapeDataString(model.Username ?? "")}&dt={DateTime.Now.Ticks}";
                 RewardsList = model.RewardsList;
                 RewardsAggregateList = model.RewardsAggregateList ?? model.RewardsList?
                     .GroupBy(r => r.Name)

@@ -411,7 +411,7 @@ namespace QuaraTo
                     LastName = profile.LastName;
                     EmailAddress = profile.EmailAddress;
                     ZipCode = profile.ZipCode;
-                    ProfileImage = $"{QuaraToApp.QuaraToAppSettings.BaseUrl}/api/v1/profile/avatar?username={Uri.EscapeDataString(profile.Username ?? "")}&dt={DateTime.Now.Ticks}";
+                    ProfileImage = $"{QuaraToApp.ApiBaseUrl}/api/v1/profile/avatar?username={Uri.EscapeDataString(profile.Username ?? "")}&dt={DateTime.Now.Ticks}";
                     GoogleAnalytics.Current.Tracker.SendView("EditProfilePage");
                 }
                 else

@@ -173,11 +173,13 @@ namespace QuaraTo
 
                 var result = await RestaurantService.GetRestaurantsEnhancedAsync(SearchRadius, Escape(SearchZiporCity), Escape(SearchTerm), allergyNames, null, null, string.Empty, inLat, inLong, skip, take, sort, CancellationToken.None);
 
+                // A reply without data, or whose first message is an error, is a failed query.
                 var data = result?["data"] as JArray;
-                if (data == null)
+                var firstMessage = (result?["messages"] as JArray)?.FirstOrDefault();
+                if (data == null || (firstMessage != null && ((string)firstMessage["severity"] ?? "").ToLower().StartsWith("error")))
                 {
-                    var serverMessage = result?["messages"]?.FirstOrDefault()?["message"];
-                    RegisterSearchError?.Invoke(this, new MessageErrorEventArgs(AEMessageError.ServerSearchError, 1, serverMessage != null && serverMessage.Type == JTokenType.String ? (string)serverMessage : "There was an issue with your search. Please try again."));
+                    var description = (string)(firstMessage?["message"] as JObject)?["error_description"];
+                    RegisterSearchError?.Invoke(this, new MessageErrorEventArgs(AEMessageError.ServerSearchError, 1, description ?? "There was an issue with your search. Please try again."));
                     return;
                 }
 
@@ -195,12 +197,6 @@ namespace QuaraTo
                     restaurant.SocialLinks = CommonRestaurantBindings.ConvertToSocialLinksViewModel(record.socialLinks);
                     restaurant.BadgeLinks = record.badges;
                     restaurant.Badges = CommonRestaurantBindings.ConvertToBadgesViewModel(QuaraToApp.QuaraToBadgesAll);
-
-                    // Without a distance from the server, it is measured from the searched position.
-                    if (restaurant.Distance == 0 && inLat != null && (restaurant.AddressLatitude != 0 || restaurant.AddressLongitude != 0))
-                    {
-                        restaurant.Distance = Haversine.GetDistanceKM(new LatLon(PositionLocation.Latitude, PositionLocation.Longitude), new LatLon(restaurant.AddressLatitude, restaurant.AddressLongitude)) / 1.609344;
-                    }
 
                     restaurant.Setup();
                     page.Add(restaurant);
