@@ -103,7 +103,6 @@ namespace QuaraTo.Droid
             }
             else
             {
-                Popup.SendBackPressed(base.OnBackPressed);
             }
         }
 
