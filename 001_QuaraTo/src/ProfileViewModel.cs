@@ -257,7 +257,9 @@ namespace QuaraTo
                 if (IsOwnProfile)
                 {
                     QuaraToApp.AEUserProfile = dto;
-                    QuaraToApp.MyProfileAllergens = new List<string>(allergies);
+                    // LoadUserProfileOnStartup may be filling this list at the same time; a second
+                    // list would get its names added twice.
+                    QuaraToApp.MyProfileAllergens = QuaraToApp.MyProfileAllergens ?? new List<string>(allergies);
                 }
 
                 var model = DtoToModelConverter.ConvertToUserProfileViewModel(dto);
@@ -278,7 +280,7 @@ namespace QuaraTo
                     .ToList();
                 IsEditable = IsOwnProfile;
 
-                await BuildAllergenLayoutAsync(IsOwnProfile ? QuaraToApp.MyProfileAllergens : allergies, IsOwnProfile);
+                await BuildAllergenLayoutAsync(allergies, IsOwnProfile);
 
                 FavoriteRestaurantsList = await LoadRestaurantsAsync(dto.data.profile.favoriteRestaurants);
                 RestaurantRatingsList = await LoadRestaurantsAsync(dto.data.profile.reviews);
