@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace QuaraToServer
@@ -38,13 +39,14 @@ namespace QuaraToServer
             return (app, app.Urls.First().TrimEnd('/'));
         }
 
-        /// <summary>Builds the server (not started) with fresh state from seed.json.</summary>
+        /// <summary>Builds the server (not started) with fresh state from seed.json; its Store is a service (app.Services).</summary>
         public static WebApplication Build(string[] args)
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            var app = builder.Build();
             var s = new Store();
+            builder.Services.AddSingleton(s);
+            var app = builder.Build();
             var api = app.MapGroup("/api/v1");
 
             // ---- account ----
