@@ -20,6 +20,7 @@ namespace AndroidHost
     {
         static Type activityType;
         static List<(FieldInfo Field, object Value)> statics;
+        static Dictionary<Type, Type> renderers = new Dictionary<Type, Type>();
 
         /// <summary>The activity of the app that runs, or null.</summary>
         public static FormsAppCompatActivity Activity { get; private set; }
@@ -87,6 +88,7 @@ namespace AndroidHost
                 {
                     ResetStatics();
                 }
+                renderers = AppAssemblies(type.Assembly).SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>()).ToDictionary(e => e.ElementType, e => e.RendererType);
                 var activity = (FormsAppCompatActivity)System.Activator.CreateInstance(type);
                 Activity = activity;
                 activity.PerformCreate(null);
@@ -94,6 +96,22 @@ namespace AndroidHost
                 Screen.Refresh();
                 return activity;
             });
+        }
+
+        /// <summary>
+        /// Creates the renderer the app exports for the page's type (or a base type), if any, and
+        /// hands it the page, as the platform does when a page is first shown.
+        /// </summary>
+        internal static void Render(Page page)
+        {
+            for (var t = page.GetType(); t != null; t = t.BaseType)
+            {
+                if (renderers.TryGetValue(t, out var renderer))
+                {
+                    ((PageRenderer)System.Activator.CreateInstance(renderer)).SetElement(page);
+                    return;
+                }
+            }
         }
 
         /// <summary>

@@ -298,10 +298,10 @@ namespace AndroidHost
                     {
                         case "": break;
                         case "quit": return;
-                        case "tap": Tap(rest); break;
-                        case "type": Split(rest, typeof(InputView), Type); break;
-                        case "pick": Split(rest, typeof(Picker), Pick); break;
-                        case "answer": Answer(rest); break;
+                        case "tap": Soon(rest); Tap(rest); break;
+                        case "type": Soon(rest.Split(' ')[0]); Split(rest, typeof(InputView), Type); break;
+                        case "pick": Soon(rest.Split(' ')[0]); Split(rest, typeof(Picker), Pick); break;
+                        case "answer": Soon("[" + rest + "]"); Answer(rest); break;
                         case "scroll": Scroll(); break;
                         case "back": Back(); break;
                         case "sleep": Sleep(); break;
@@ -318,6 +318,18 @@ namespace AndroidHost
             if (Launcher.Activity != null && Launcher.Activity.IsFinishing)
             {
                 Print("(the app closed)");
+            }
+        }
+
+        /// <summary>Gives the app up to 5 seconds to show text, as a person waits before touching it.</summary>
+        static void Soon(string text)
+        {
+            try
+            {
+                WaitFor(text, TimeSpan.FromSeconds(5));
+            }
+            catch (TimeoutException)
+            {
             }
         }
 
@@ -453,6 +465,10 @@ namespace AndroidHost
                 var native = new Android.Views.View();
                 natives.Add(element, native);
                 Forms.RaiseViewInitialized(element, native);
+                if (element is Page page)
+                {
+                    Launcher.Render(page);
+                }
             }
         }
 
@@ -466,9 +482,7 @@ namespace AndroidHost
             {
                 return items;
             }
-            var title = new Item { Line = "== " + page.Title + " ==" };
-            title.Targets.Add(new Target { Text = page.Title, Element = page });
-            items.Add(title);
+            items.Add(new Item { Line = "== " + page.Title + " ==" });
             var md = shown.OfType<MasterDetailPage>().LastOrDefault();
             var nav = shown.OfType<NavigationPage>().LastOrDefault();
             if (md != null && page != md.Master && (nav == null || nav.StackDepth <= 1) && Application.Current.MainPage.Navigation.ModalStack.Count == 0)
