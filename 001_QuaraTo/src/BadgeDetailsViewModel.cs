@@ -4,51 +4,12 @@ using Xamarin.Forms;
 namespace QuaraTo
 {
     /// <summary>
-    /// One badge as BadgePopup shows it: its label, picture and description.
+    /// One badge as BadgePopup shows it (its label, picture and description), with the command that
+    /// closes the popup.
     /// </summary>
-    public class BadgeDetailsViewModel : ViewModel
+    public class BadgeDetailsViewModel : BadgeViewModel
     {
-        private string _name;
-        private string _label;
-        private string _description;
-        private string _image;
         private Command _closeCommand;
-
-        /// <summary>
-        /// Gets or sets the badge's name.
-        /// </summary>
-        public string Name
-        {
-            get { return _name; }
-            set { SetProperty(ref _name, value); }
-        }
-
-        /// <summary>
-        /// Gets or sets the badge's title.
-        /// </summary>
-        public string Label
-        {
-            get { return _label; }
-            set { SetProperty(ref _label, value); }
-        }
-
-        /// <summary>
-        /// Gets or sets the badge's description.
-        /// </summary>
-        public string Description
-        {
-            get { return _description; }
-            set { SetProperty(ref _description, value); }
-        }
-
-        /// <summary>
-        /// Gets or sets the badge's picture.
-        /// </summary>
-        public string Image
-        {
-            get { return _image; }
-            set { SetProperty(ref _image, value); }
-        }
 
         /// <summary>
         /// Gets or sets the restaurant that holds the badge.
