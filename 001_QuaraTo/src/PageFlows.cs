@@ -348,12 +348,13 @@ namespace QuaraTo
         }
 
         /// <summary>
-        /// Skipping records the choice with a timestamp and clears the bearer token, so no token
-        /// from an earlier sign-in stays in use.
+        /// Skipping records the choice (kept in Settings for the next start) with a timestamp and
+        /// clears the bearer token, so no token from an earlier sign-in stays in use.
         /// </summary>
         private static async void PopModalAndGoBack()
         {
             // the user decided not to login.
+            Settings.SkipRegistration = true;
             QuaraToApp.QuaraToAppSettings.SkipRegistration = true;
             QuaraToApp.QuaraToAppSettings.SkipRegistrationTimeStamp = DateTime.Now;
             QuaraToApp.QuaraToAppSettings.BearerAccessToken = "";
@@ -363,6 +364,7 @@ namespace QuaraTo
         private static async void PopModalAndGoToSearchPage()
         {
             // the user decided not to login.
+            Settings.SkipRegistration = true;
             QuaraToApp.QuaraToAppSettings.SkipRegistration = true;
             QuaraToApp.QuaraToAppSettings.SkipRegistrationTimeStamp = DateTime.Now;
             QuaraToApp.QuaraToAppSettings.BearerAccessToken = "";

@@ -1,0 +1,241 @@
+using System;
+using System.Linq;
+using System.Threading;
+using AndroidHost;
+using Xunit;
+
+namespace QuaraTo.Tests
+{
+    /// <summary>
+    /// Sign-in from the first start: the landing page, skip, log in, register, forgot password,
+    /// Facebook, Twitter and Apple.
+    /// </summary>
+    public class SignInTests : AppTest
+    {
+        string[] Shown()
+        {
+            lock (Printed)
+            {
+                return Printed.ToArray();
+            }
+        }
+
+        void Open(string choice)
+        {
+            Screen.WaitFor("Welcome to QuaraTo");
+            Screen.Tap(choice);
+        }
+
+        [Fact]
+        public void SkipShowsSearchAndTheNextStartOpensOnSearch()
+        {
+            StartApp();
+            Open("Skip");
+
+            Screen.WaitFor("== Restaurant Search ==");
+            Assert.True(Settings.SkipRegistration);
+            RestartApp();
+            Assert.Equal("== Restaurant Search ==", Screen.WaitFor("== ")[0]);
+        }
+
+        [Fact]
+        public void LogInStoresTheTokenAndShowsSearch()
+        {
+            StartServer();
+            StartApp();
+            Open("Log in");
+            Screen.WaitFor("Username:");
+            Screen.Type("Username", "alice");
+            Screen.Type("Password", "alice-pass1");
+            Screen.Tap("Log in");
+
+            Screen.WaitFor("== Restaurant Search ==");
+            Assert.NotEqual("", Settings.BearerAccessToken);
+            Assert.Equal(Settings.BearerAccessToken, QuaraToApp.QuaraToAppSettings.BearerAccessToken);
+            Assert.Equal("alice", QuaraToApp.AEUserProfile.data.account.username);
+            Assert.DoesNotContain("Welcome to QuaraTo", Screen.Lines());
+        }
+
+        [Fact]
+        public void AWrongPasswordShowsTheServersErrorAndStays()
+        {
+            StartServer();
+            StartApp();
+            Open("Log in");
+            Screen.Type("Username", "alice");
+            Screen.Type("Password", "wrong");
+            Screen.Tap("Log in");
+
+            Screen.WaitFor("! The user name or password is incorrect.");
+            Screen.Answer("OK");
+            Assert.Contains("Username: alice", Screen.Lines());
+            Assert.Equal("", Settings.BearerAccessToken);
+        }
+
+        [Fact]
+        public void RegisterSignsInSavesTheAllergensAndShowsSearch()
+        {
+            StartServer();
+            StartApp();
+            Open("Register");
+            Screen.WaitFor("Zip code:");
+            Screen.Type("Username", "dave");
+            Screen.Type("Password", "dave-pass1");
+            Screen.Type("First name", "Dave");
+            Screen.Type("Last name", "Moss");
+            Screen.Type("Email address", "dave@example.org");
+            Screen.Type("Zip code", "62701");
+            Screen.WaitFor("Other Allergies");
+            Screen.Tap("Peanut");
+            Screen.Tap("Other Allergies");
+            Screen.WaitFor("Sulfites");
+            Screen.Tap("Sulfites");
+            Screen.Tap("Done");
+            Screen.WaitFor("[Register]");
+            Screen.Tap("Register");
+
+            Screen.WaitFor("== Restaurant Search ==");
+            Assert.NotEqual("", Settings.BearerAccessToken);
+            Assert.Equal("dave", QuaraToApp.AEUserProfile.data.account.username);
+            Assert.Equal(new[] { "Peanut", "Sulfites" }, QuaraToApp.AEUserProfile.data.profile.allergies.OrderBy(a => a));
+        }
+
+        [Fact]
+        public void AnInvalidFormNamesEachInvalidFieldAndSendsNothing()
+        {
+            StartServer();
+            StartApp();
+            Open("Register");
+            Screen.WaitFor("Zip code:");
+            Screen.Type("Username", "dave");
+            Screen.Type("Password", "short");
+            Screen.Type("First name", "Dave");
+            Screen.Type("Email address", "dave.example.org");
+            Screen.Type("Zip code", "627");
+            Screen.Tap("Register");
+
+            Screen.WaitFor("! Please enter a Password of at least");
+            var alert = Screen.Alert;
+            Assert.Equal(4, alert.Split('\n').Length);
+            Assert.Contains("Last Name", alert);
+            Assert.Contains("Email Address", alert);
+            Assert.Contains("Zip Code", alert);
+            Screen.Answer("OK");
+            Screen.WaitFor("Username: dave");
+            Assert.Equal("", Settings.BearerAccessToken);
+        }
+
+        [Fact]
+        public void ForgotPasswordSendsTheRecoverCall()
+        {
+            StartServer();
+            StartApp();
+            Open("Log in");
+            Screen.Tap("Forgot password");
+            Screen.Type("Email address", "alice@example.org");
+            Screen.Tap("Submit");
+
+            Screen.WaitFor("! Please check your e-mail for the password recovery link.");
+        }
+
+        [Fact]
+        public void ForgotPasswordWithoutAnAtWarns()
+        {
+            StartApp();
+            Open("Log in");
+            Screen.Tap("Forgot password");
+            Screen.Type("Email address", "alice.example.org");
+            Screen.Tap("Submit");
+
+            Screen.WaitFor("! Please enter a valid Email Address.");
+        }
+
+        [Fact]
+        public void FacebookWithAKnownIdentitySignsIn()
+        {
+            StartServer();
+            Environment.SetEnvironmentVariable("QUARATO_FACEBOOK_IDENTITY", "fb-carol-token,carol@example.org,Carol,Reed");
+            StartApp();
+            Open("Facebook");
+
+            Screen.WaitFor("== Restaurant Search ==");
+            Assert.Equal("carol", QuaraToApp.AEUserProfile.data.account.username);
+            Assert.NotEqual("", Settings.BearerAccessToken);
+        }
+
+        [Fact]
+        public void FacebookWithAnUnknownIdentityRegistersIt()
+        {
+            StartServer();
+            Environment.SetEnvironmentVariable("QUARATO_FACEBOOK_IDENTITY", "fb-erin-token,erin@example.org,Erin,Wolfe");
+            StartApp();
+            Open("Facebook");
+
+            Screen.WaitFor("First name: Erin");
+            Assert.Contains("Last name: Wolfe", Screen.Lines());
+            Assert.DoesNotContain(Screen.Lines(), l => l.StartsWith("Password:"));
+            Screen.Type("Username", "erin");
+            Screen.Tap("Register");
+
+            Screen.WaitFor("== Restaurant Search ==");
+            Assert.Equal("erin", QuaraToApp.AEUserProfile.data.account.username);
+        }
+
+        [Fact]
+        public void TwitterNotCompletedReturnsToTheChoices()
+        {
+            StartApp();
+            Open("Twitter");
+
+            var end = DateTime.UtcNow.AddSeconds(10);
+            while (Shown().SkipWhile(l => l != "== Twitter ==").Contains("== QuaraTo ==") == false)
+            {
+                Assert.True(DateTime.UtcNow < end, string.Join("\n", Shown()));
+                Thread.Sleep(50);
+            }
+            Assert.Equal("== QuaraTo ==", Screen.Lines()[0]);
+            Assert.Equal("", Settings.BearerAccessToken);
+        }
+
+        [Fact]
+        public void AppleWithAnUnknownIdentityRegistersItAndSignsIn()
+        {
+            StartServer();
+            Environment.SetEnvironmentVariable("QUARATO_APPLE_IDENTITY", "apple-frank,frank@example.org,apple-frank-token");
+            StartApp();
+            Open("Apple");
+
+            Screen.WaitFor("Email address: frank@example.org");
+            Screen.Type("Username", "frank");
+            Screen.Type("First name", "Frank");
+            Screen.Type("Last name", "Hale");
+            Screen.Tap("Register");
+
+            Screen.WaitFor("== Restaurant Search ==");
+            Assert.Equal("frank", QuaraToApp.AEUserProfile.data.account.username);
+        }
+
+        [Fact]
+        public void LogInWithNoAnswerFromTheServerShowsTheFixedMessage()
+        {
+            StartApp();
+            Open("Log in");
+            Screen.Type("Username", "alice");
+            Screen.Type("Password", "alice-pass1");
+            Screen.Tap("Log in");
+
+            Screen.WaitFor("! Login Unsuccessful! Please check your username and password.");
+        }
+
+        [Fact]
+        public void ASocialRegistrationAsksNoPasswordButAUsernameAndADigitZip()
+        {
+            var vm = new RegisterUserViewModel { IsSocialLogin = true, FirstName = "Erin", LastName = "Wolfe", EmailAddress = "erin@example.org", ZipCode = "6270a" };
+
+            Assert.Equal(new[] { "Please enter a Username.", "Please enter a 5 digit Zip Code." }, vm.CheckForErrors());
+            vm.Username = "erin";
+            vm.ZipCode = "";
+            Assert.Empty(vm.CheckForErrors());
+        }
+    }
+}
