@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading;
 using AndroidHost;
 using Microsoft.AspNetCore.Builder;
+using Newtonsoft.Json.Linq;
 using QuaraTo.Droid;
 using Xunit;
 
@@ -36,6 +40,9 @@ namespace QuaraTo.Tests
         /// <summary>Every line the screen printed during the test.</summary>
         protected readonly List<string> Printed = new List<string>();
 
+        /// <summary>The server stand-in's API (its address + "/api/v1/") once StartServer ran; signed in by SignInOnServer.</summary>
+        protected HttpClient Api { get; private set; }
+
         protected AppTest()
         {
             Launcher.Stop();
@@ -51,14 +58,56 @@ namespace QuaraTo.Tests
             Screen.Printed += Record;
         }
 
-        /// <summary>Starts the server stand-in with its seed data and points the app at it; returns its address.</summary>
-        protected string StartServer()
+        /// <summary>Starts the server stand-in with its seed data and points the app at it; returns it.</summary>
+        protected WebApplication StartServer()
         {
             var (app, url) = QuaraToServer.Program.StartAsync().GetAwaiter().GetResult();
             server = app;
+            Api = new HttpClient { BaseAddress = new Uri(url + "/api/v1/") };
             Environment.SetEnvironmentVariable("QUARATO_API_URL", url);
             Environment.SetEnvironmentVariable("QUARATO_GEOCODE_URL", url);
-            return url;
+            return app;
+        }
+
+        /// <summary>Signs the user in on the server stand-in (password user + "-pass1"): the app starts with the token, and Api sends it.</summary>
+        protected void SignInOnServer(string user)
+        {
+            Settings.BearerAccessToken = (string)GetJson("account/login?username=" + user + "&password=" + user + "-pass1")["data"]["access_token"];
+            Api.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Settings.BearerAccessToken);
+        }
+
+        /// <summary>The JSON the server stand-in answers a GET of path (under "/api/v1/") with.</summary>
+        protected JObject GetJson(string path) => JObject.Parse(Api.GetStringAsync(path).Result);
+
+        /// <summary>Logs in as alice from the sign-in flow's first page; the flow ends on search.</summary>
+        protected static void LogInThroughThePage()
+        {
+            Screen.WaitFor("Welcome to QuaraTo");
+            Screen.Tap("Log in");
+            Screen.WaitFor("Username:");
+            Screen.Type("Username", "alice");
+            Screen.Type("Password", "alice-pass1");
+            Screen.Tap("Log in");
+            Screen.WaitFor("== Restaurant Search ==");
+        }
+
+        /// <summary>Types a place on the search page, taps Search and waits for the results page.</summary>
+        protected static void SearchFor(string place)
+        {
+            Screen.Type("Type Location Here", place);
+            Screen.Tap("Search");
+            Screen.WaitFor("== Results ==");
+        }
+
+        /// <summary>Checks done on the app's main loop every 50 ms until it holds; fails after 10 s.</summary>
+        protected static void WaitUntil(Func<bool> done)
+        {
+            var end = DateTime.UtcNow.AddSeconds(10);
+            while (!MainLoop.Current.Invoke(done))
+            {
+                Assert.True(DateTime.UtcNow < end, "timed out");
+                Thread.Sleep(50);
+            }
         }
 
         /// <summary>Starts the app as Android does: MainActivity, OnCreate with no saved state.</summary>
@@ -79,6 +128,7 @@ namespace QuaraTo.Tests
         {
             Screen.Printed -= Record;
             Launcher.Stop();
+            Api?.Dispose();
             server?.DisposeAsync().AsTask().GetAwaiter().GetResult();
             try
             {

@@ -16,18 +16,6 @@ namespace QuaraTo.Tests
             Screen.WaitFor("== More ==");
         }
 
-        /// <summary>Logs in as alice from the sign-in flow's first page; the flow ends on search.</summary>
-        static void LogIn()
-        {
-            Screen.WaitFor("Welcome to QuaraTo");
-            Screen.Tap("Log in");
-            Screen.WaitFor("Username:");
-            Screen.Type("Username", "alice");
-            Screen.Type("Password", "alice-pass1");
-            Screen.Tap("Log in");
-            Screen.WaitFor("== Restaurant Search ==");
-        }
-
         [Fact]
         public void ALinkOpensItsAddress()
         {
@@ -45,7 +33,7 @@ namespace QuaraTo.Tests
         {
             StartServer();
             StartApp();
-            LogIn();
+            LogInThroughThePage();
             ShowMore();
             Assert.Contains("[Log out]", Screen.Lines());
             var from = Printed.Count;
@@ -72,7 +60,7 @@ namespace QuaraTo.Tests
             Assert.DoesNotContain("[Log out]", Screen.Lines());
 
             Screen.Tap("Log in");
-            LogIn();
+            LogInThroughThePage();
 
             ShowMore();
             Assert.Contains("[Log out]", Screen.Lines());

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Text;
-using System.Threading;
 using AndroidHost;
 using Newtonsoft.Json.Linq;
 using SkiaSharp;
@@ -19,36 +17,26 @@ namespace QuaraTo.Tests
     /// </summary>
     public class ProfileTests : AppTest
     {
-        HttpClient server;
-
-        /// <summary>Starts the server and signs in as alice there; the app starts with her token.</summary>
-        void SignIn()
-        {
-            server = new HttpClient { BaseAddress = new Uri(StartServer() + "/api/v1/") };
-            var login = JObject.Parse(server.GetStringAsync("account/login?username=alice&password=alice-pass1").Result);
-            Settings.BearerAccessToken = (string)login["data"]["access_token"];
-            server.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Settings.BearerAccessToken);
-        }
-
         /// <summary>The names ticked on the Other Allergies page ("(x)" then the name).</summary>
         static string[] Ticked(IReadOnlyList<string> lines) => lines.Where((l, i) => i > 0 && lines[i - 1] == "(x)").ToArray();
 
-        JToken ServerProfile() => JObject.Parse(server.GetStringAsync("profile").Result)["data"]["profile"];
+        JToken ServerProfile() => GetJson("profile")["data"]["profile"];
 
         /// <summary>Waits until the server holds these allergies for alice (a tap saves in the background).</summary>
         void AssertSavedAllergies(params string[] expected)
         {
-            SpinWait.SpinUntil(() => ServerProfile()["allergies"].Select(a => (string)a).SequenceEqual(expected), TimeSpan.FromSeconds(5));
+            WaitUntil(() => ServerProfile()["allergies"].Select(a => (string)a).SequenceEqual(expected));
             Assert.Equal(expected, ServerProfile()["allergies"].Select(a => (string)a));
         }
 
         [Fact]
         public void MyProfileShowsRewardsAndRestaurantsAndOpensOne()
         {
-            SignIn();
-            server.PostAsync("profile/addfavoriterestaurant?id=r02", null).Result.EnsureSuccessStatusCode();
+            StartServer();
+            SignInOnServer("alice");
+            Api.PostAsync("profile/addfavoriterestaurant?id=r02", null).Result.EnsureSuccessStatusCode();
             var review = "{\"accommodationRating\":4,\"comfortabilityRating\":4,\"knowledgabilityRating\":5}";
-            server.PutAsync("review?restaurantid=r03", new StringContent(review, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            Api.PutAsync("review?restaurantid=r03", new StringContent(review, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
 
             StartApp();
 
@@ -68,7 +56,8 @@ namespace QuaraTo.Tests
         [Fact]
         public void TappingATileSavesTheAllergiesAndARestartKeepsThem()
         {
-            SignIn();
+            StartServer();
+            SignInOnServer("alice");
             StartApp();
             Screen.WaitFor("Dairy");
 
@@ -85,7 +74,8 @@ namespace QuaraTo.Tests
         [Fact]
         public void OtherAllergiesListsEveryAllergenAndSavesTheChoice()
         {
-            SignIn();
+            StartServer();
+            SignInOnServer("alice");
             StartApp();
             Screen.WaitFor("Other Allergies");
 
@@ -103,7 +93,8 @@ namespace QuaraTo.Tests
         [Fact]
         public void EditingTheNameSavesItAndABadEmailIsRefused()
         {
-            SignIn();
+            StartServer();
+            SignInOnServer("alice");
             StartApp();
             Screen.WaitFor("Edit Profile");
 
@@ -136,7 +127,8 @@ namespace QuaraTo.Tests
                 File.WriteAllBytes(photo, bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray());
             }
             Environment.SetEnvironmentVariable("QUARATO_PHOTO", photo);
-            SignIn();
+            StartServer();
+            SignInOnServer("alice");
             StartApp();
             Screen.WaitFor("Edit Profile");
             Screen.Tap("Edit Profile");
@@ -157,7 +149,7 @@ namespace QuaraTo.Tests
 
             var profile = ServerProfile();
             Assert.Equal("device", (string)profile["avatarOption"]);
-            var response = server.GetAsync("profile/avatar?username=alice").Result;
+            var response = Api.GetAsync("profile/avatar?username=alice").Result;
             Assert.Equal("image/jpeg", response.Content.Headers.ContentType.MediaType);
             using (var served = SKBitmap.Decode(response.Content.ReadAsByteArrayAsync().Result))
             {

@@ -1,7 +1,5 @@
 using System.Linq;
-using System.Net.Http;
 using AndroidHost;
-using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
 
@@ -12,30 +10,19 @@ namespace QuaraTo.Tests
     /// </summary>
     public class RateTests : AppTest
     {
-        string url;
-
         /// <summary>Signs alice in against the server stand-in, starts the app and searches Springfield.</summary>
         void StartAndSearch(bool signedIn)
         {
-            url = StartServer();
+            StartServer();
             if (signedIn)
             {
-                Settings.BearerAccessToken = (string)Get("/api/v1/account/login?username=alice&password=alice-pass1")["data"]["access_token"];
+                SignInOnServer("alice");
             }
             Settings.SkipRegistration = true;
             StartApp();
             Screen.WaitFor("== Restaurant Search ==");
-            Screen.Type("Type Location Here", "Springfield, IL");
-            Screen.Tap("Search");
+            SearchFor("Springfield, IL");
             Screen.WaitFor("- Lincoln Table");
-        }
-
-        JObject Get(string path)
-        {
-            using (var client = new HttpClient())
-            {
-                return JObject.Parse(client.GetStringAsync(url + path).Result);
-            }
         }
 
         static void Answer(string comfort)
@@ -87,7 +74,7 @@ namespace QuaraTo.Tests
             Screen.Tap("Submit");
 
             Screen.WaitFor("Please provide an answer for all three questions.");
-            Assert.Equal(3, Get("/api/v1/restaurant?id=r01")["data"]["reviews"].Count());
+            Assert.Equal(3, GetJson("restaurant?id=r01")["data"]["reviews"].Count());
         }
 
         [Fact]
@@ -116,7 +103,7 @@ namespace QuaraTo.Tests
                 Screen.WaitFor("- Lincoln Table");
             }
 
-            var sent = Get("/api/v1/restaurant?id=r01")["data"]["reviews"].Skip(3).Select(r => (int)r["comfortabilityRating"]);
+            var sent = GetJson("restaurant?id=r01")["data"]["reviews"].Skip(3).Select(r => (int)r["comfortabilityRating"]);
             Assert.Equal(new[] { 5, 4, 3, 2, 1 }, sent);
         }
 

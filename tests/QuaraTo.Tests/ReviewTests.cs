@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Threading;
 using AndroidHost;
 using Xunit;
 
@@ -21,12 +19,7 @@ namespace QuaraTo.Tests
             StartApp();
             if (signedIn)
             {
-                Screen.WaitFor("[Log in]");
-                Screen.Tap("Log in");
-                Screen.WaitFor("Username:");
-                Screen.Type("Username", "alice");
-                Screen.Type("Password", "alice-pass1");
-                Screen.Tap("Log in");
+                LogInThroughThePage();
             }
         }
 
@@ -34,23 +27,14 @@ namespace QuaraTo.Tests
         static void OpenLincolnTable()
         {
             Screen.WaitFor("[Search]");
-            Screen.Type("Type Location Here", "Springfield, IL");
-            Screen.Tap("Search");
+            SearchFor("Springfield, IL");
             Screen.WaitFor("Lincoln Table");
             Screen.Tap("Lincoln Table");
             Screen.WaitFor("Second visit: still careful with my order.");
         }
 
         /// <summary>Waits until exactly count lines on screen read line.</summary>
-        static void WaitForCount(string line, int count)
-        {
-            var end = DateTime.UtcNow.AddSeconds(10);
-            while (Screen.Lines().Count(l => l == line) != count && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(50);
-            }
-            Assert.Equal(count, Screen.Lines().Count(l => l == line));
-        }
+        static void WaitForCount(string line, int count) => WaitUntil(() => Screen.Lines().Count(l => l == line) == count);
 
         [Fact]
         public void SeeMoreShowsTheLongCommentWhole()

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json.Nodes;
 using AndroidHost;
 using Microsoft.Extensions.DependencyInjection;
 using QuaraToServer;
@@ -20,25 +18,14 @@ namespace QuaraTo.Tests
         /// <summary>Starts the server and the app past the sign-in page, on the search page.</summary>
         void StartOnSearch(string user = null)
         {
-            var url = StartServer();
+            StartServer();
             Settings.SkipRegistration = true;
             if (user != null)
             {
-                using (var http = new HttpClient())
-                {
-                    var login = JsonNode.Parse(http.GetStringAsync(url + "/api/v1/account/login?username=" + user + "&password=" + user + "-pass1").Result);
-                    Settings.BearerAccessToken = (string)login["data"]["access_token"];
-                }
+                SignInOnServer(user);
             }
             StartApp();
             Screen.WaitFor("Mustard");
-        }
-
-        static void SearchFor(string place)
-        {
-            Screen.Type("Type Location Here", place);
-            Screen.Tap("Search");
-            Screen.WaitFor("== Results ==");
         }
 
         static List<string> Rows() => Screen.Lines().Where(l => l.StartsWith("- ")).ToList();
@@ -96,33 +83,26 @@ namespace QuaraTo.Tests
         {
             // The seed holds 5 Springfield restaurants: 25 more, each a little farther away, make
             // a second page. The server's Store is reached through its services.
-            var (server, url) = Program.StartAsync().Result;
-            using (server)
+            var store = StartServer().Services.GetRequiredService<Store>();
+            for (var i = 1; i <= 25; i++)
             {
-                var store = server.Services.GetRequiredService<Store>();
-                for (var i = 1; i <= 25; i++)
-                {
-                    var copy = store.Restaurant("r03").DeepClone().AsObject();
-                    copy["_id"] = "x" + i;
-                    copy["description"] = "Extra " + i.ToString("00");
-                    copy["address"]["latitude"] = 39.9 + i * 0.001;
-                    store.Restaurants.Add(copy);
-                }
-                Environment.SetEnvironmentVariable("QUARATO_API_URL", url);
-                Environment.SetEnvironmentVariable("QUARATO_GEOCODE_URL", url);
-                Settings.SkipRegistration = true;
-                StartApp();
-                SearchFor("Springfield, IL");
-                Screen.WaitFor("Extra 01");
-
-                // The first page holds Extra 01-20; Extra 21-25 come once rows 21-25 are on screen.
-                Assert.Equal(25, ((RestaurantListingViewModel2)Shown().BindingContext).Restaurants.Count);
-                Screen.Scroll();
-                Screen.Scroll();
-                Screen.Scroll();
-                Screen.WaitFor("- Extra 25");
-                Launcher.Stop();
+                var copy = store.Restaurant("r03").DeepClone().AsObject();
+                copy["_id"] = "x" + i;
+                copy["description"] = "Extra " + i.ToString("00");
+                copy["address"]["latitude"] = 39.9 + i * 0.001;
+                store.Restaurants.Add(copy);
             }
+            Settings.SkipRegistration = true;
+            StartApp();
+            SearchFor("Springfield, IL");
+            Screen.WaitFor("Extra 01");
+
+            // The first page holds Extra 01-20; Extra 21-25 come once rows 21-25 are on screen.
+            Assert.Equal(25, ((RestaurantListingViewModel2)Shown().BindingContext).Restaurants.Count);
+            Screen.Scroll();
+            Screen.Scroll();
+            Screen.Scroll();
+            Screen.WaitFor("- Extra 25");
         }
 
         [Fact]
@@ -205,16 +185,6 @@ namespace QuaraTo.Tests
             Screen.Tap("Favorite");
             WaitUntil(() => restaurant.FavoriteImage == "favorite3icon256white");
             Assert.Empty(QuaraToApp.AEUserProfile.data.profile.favoriteRestaurants);
-        }
-
-        static void WaitUntil(Func<bool> done)
-        {
-            var end = DateTime.UtcNow.AddSeconds(10);
-            while (!MainLoop.Current.Invoke(done))
-            {
-                Assert.True(DateTime.UtcNow < end, "timed out");
-                System.Threading.Thread.Sleep(50);
-            }
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using AndroidHost;
 using Xunit;
 
@@ -43,13 +42,8 @@ namespace QuaraTo.Tests
         {
             StartServer();
             StartApp();
-            Open("Log in");
-            Screen.WaitFor("Username:");
-            Screen.Type("Username", "alice");
-            Screen.Type("Password", "alice-pass1");
-            Screen.Tap("Log in");
+            LogInThroughThePage();
 
-            Screen.WaitFor("== Restaurant Search ==");
             Assert.NotEqual("", Settings.BearerAccessToken);
             Assert.Equal(Settings.BearerAccessToken, QuaraToApp.QuaraToAppSettings.BearerAccessToken);
             Assert.Equal("alice", QuaraToApp.AEUserProfile.data.account.username);
@@ -187,12 +181,7 @@ namespace QuaraTo.Tests
             StartApp();
             Open("Twitter");
 
-            var end = DateTime.UtcNow.AddSeconds(10);
-            while (Shown().SkipWhile(l => l != "== Twitter ==").Contains("== QuaraTo ==") == false)
-            {
-                Assert.True(DateTime.UtcNow < end, string.Join("\n", Shown()));
-                Thread.Sleep(50);
-            }
+            WaitUntil(() => Shown().SkipWhile(l => l != "== Twitter ==").Contains("== QuaraTo =="));
             Assert.Equal("== QuaraTo ==", Screen.Lines()[0]);
             Assert.Equal("", Settings.BearerAccessToken);
         }
