@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using AndroidHost;
 using Xunit;
 
@@ -173,6 +175,20 @@ namespace QuaraTo.Tests
 
             Screen.WaitFor("== Restaurant Search ==");
             Assert.Equal("erin", QuaraToApp.AEUserProfile.data.account.username);
+        }
+
+        [Fact]
+        public void TwitterWithALinkedIdentitySignsIn()
+        {
+            StartServer();
+            var link = "{\"provider\":\"twitter\",\"token\":\"tw-dan-token\",\"secret\":\"\",\"username\":\"dan\",\"lastName\":\"Cole\",\"firstName\":\"Dan\",\"emailAddress\":\"dan@example.org\"}";
+            Api.PutAsync("account/registerWith", new StringContent(link, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
+            Environment.SetEnvironmentVariable("QUARATO_TWITTER_IDENTITY", "tw-dan-token,dan@example.org,Dan,Cole");
+            StartApp();
+            Open("Twitter");
+
+            Screen.WaitFor("== Restaurant Search ==");
+            Assert.Equal("dan", QuaraToApp.AEUserProfile.data.account.username);
         }
 
         [Fact]
