@@ -119,6 +119,7 @@ namespace QuaraTo.Tests
             Assert.Equal(new[] { "Capitol Noodle", "Lincoln Table", "Prairie Oven", "Route 66 Diner", "Sangamon Grill" }, Rows().Select(r => r.Substring(2, r.IndexOf(" |") - 2)));
             Screen.Back();
             Screen.WaitFor("== Restaurant Search ==");
+            Assert.False(Launcher.Activity.IsFinishing);
         }
 
         [Fact]
