@@ -272,7 +272,7 @@ namespace QuaraTo
                 Points = model.Points;
                 HelpfulCount = model.HelpfulCount;
                 AllergensList = model.AllergensList;
-                ProfileImage = $"{QuaraToApp.ApiBaseUrl}/api/v1/profile/avatar?username={Uri.EscapeDataString(model.Username ?? "")}&dt={DateTime.Now.Ticks}";
+                ProfileImage = AvatarAddress(model.Username);
                 RewardsList = model.RewardsList;
                 RewardsAggregateList = model.RewardsAggregateList ?? model.RewardsList?
                     .GroupBy(r => r.Name)
@@ -292,6 +292,14 @@ namespace QuaraTo
                 GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
                 Crashes.TrackError(ex);
             }
+        }
+
+        /// <summary>
+        /// The address of a user's picture on the server; the time in it makes a changed picture load anew.
+        /// </summary>
+        internal static string AvatarAddress(string username)
+        {
+            return $"{QuaraToApp.ApiBaseUrl}/api/v1/profile/avatar?username={Uri.EscapeDataString(username ?? "")}&dt={DateTime.Now.Ticks}";
         }
 
         /// <summary>

@@ -411,7 +411,7 @@ namespace QuaraTo
                     LastName = profile.LastName;
                     EmailAddress = profile.EmailAddress;
                     ZipCode = profile.ZipCode;
-                    ProfileImage = $"{QuaraToApp.ApiBaseUrl}/api/v1/profile/avatar?username={Uri.EscapeDataString(profile.Username ?? "")}&dt={DateTime.Now.Ticks}";
+                    ProfileImage = ProfileViewModel.AvatarAddress(profile.Username);
                     GoogleAnalytics.Current.Tracker.SendView("EditProfilePage");
                 }
                 else
