@@ -268,10 +268,12 @@ namespace QuaraTo
                 var registered = IsSocialLogin
                     ? await accountService.PutRegisterWithAsync(Provider, Token, Secret, Username, FirstName, LastName, EmailAddress, ct)
                     : await accountService.PutRegisterAsync(Username, Password, FirstName, LastName, EmailAddress, ct);
-                if (registered == null)
+                var reply = JOjbectToDtoConverter.ConvertToAccount(registered);
+                if (reply.data == null)
                 {
                     IsBusy = false;
-                    GenericOKMessageToUser?.Invoke(this, new MessageEventArgs("Registration was unsuccessful. The username may already be taken."));
+                    var error = reply.messages.Find(x => x.severity == "Error");
+                    GenericOKMessageToUser?.Invoke(this, new MessageEventArgs(error?.message?.error_description ?? "Registration was unsuccessful. The username may already be taken."));
                     return;
                 }
 

@@ -122,6 +122,32 @@ namespace QuaraTo.Tests
         }
 
         [Fact]
+        public void ATakenUsernameShowsTheServersMessageAndChangesNothing()
+        {
+            StartServer();
+            StartApp();
+            Open("Register");
+            Screen.WaitFor("Zip code:");
+            Screen.Type("Username", "bob");
+            Screen.Type("Password", "bob-pass1");
+            Screen.Type("First name", "Robert");
+            Screen.Type("Last name", "Stone");
+            Screen.Type("Email address", "robert@example.org");
+            Screen.WaitFor("Peanut");
+            Screen.Tap("Peanut");
+            Screen.Tap("Register");
+
+            Screen.WaitFor("! That user name is taken.");
+            Screen.Answer("OK");
+            Screen.WaitFor("Username: bob");
+            Assert.Equal("", Settings.BearerAccessToken);
+            SignInOnServer("bob");
+            var bob = GetJson("profile")["data"]["profile"];
+            Assert.Equal("Bob", (string)bob["firstName"]);
+            Assert.Equal(new[] { "Gluten" }, bob["allergies"].Select(a => (string)a));
+        }
+
+        [Fact]
         public void ForgotPasswordSendsTheRecoverCall()
         {
             StartServer();
