@@ -144,7 +144,8 @@ namespace QuaraTo
         }
 
         /// <summary>
-        /// Opens the registration page in edit mode, then shows the saved profile.
+        /// Opens the registration page in edit mode; closing it shows the profile page again, whose
+        /// appearing loads the saved profile.
         /// </summary>
         public Command EditProfileCommand
         {
@@ -162,7 +163,6 @@ namespace QuaraTo
                     QuaraToApp.WhereComingFrom = WhereComingFrom.ProfilePage;
                     if (next == WhereToGoNext.ProfilePage)
                     {
-                        await LoadProfileAsync();
                         GenericOKMessageToUser?.Invoke(this, new MessageEventArgs("Your profile has been saved."));
                     }
                 }));

@@ -95,6 +95,7 @@ namespace QuaraTo.Tests
         {
             StartServer();
             SignInOnServer("alice");
+            Api.PostAsync("recognition/share", new StringContent("{\"Item\":\"https://quarato.example\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
             StartApp();
             Screen.WaitFor("Edit Profile");
 
@@ -115,6 +116,7 @@ namespace QuaraTo.Tests
             Screen.Answer("OK");
             Screen.WaitFor("Alicia Walker");
             Assert.Equal("Alicia", (string)ServerProfile()["firstName"]);
+            Assert.Single(Screen.WaitFor("Shared QuaraTo with a friend (1)"), l => l.StartsWith("Shared QuaraTo"));
         }
 
         [Fact]
