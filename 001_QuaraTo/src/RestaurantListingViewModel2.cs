@@ -352,19 +352,13 @@ namespace QuaraTo
         }
 
         /// <summary>
-        /// Shows the restaurant's promo message, or its allergy commitment when it has no promo.
+        /// Shows the restaurant's allergy commitment.
         /// </summary>
         public void ExecutePopupMessageCommand(RestaurantViewModel model)
         {
-            if (model == null)
+            if (!string.IsNullOrEmpty(model?.AllergyCommitmentMessage))
             {
-                return;
-            }
-
-            var message = !string.IsNullOrEmpty(model.PromoMessageText) ? model.PromoMessageText : model.AllergyCommitmentMessage;
-            if (!string.IsNullOrEmpty(message))
-            {
-                GenericOKMessageToUser?.Invoke(this, new MessageEventArgs(message));
+                GenericOKMessageToUser?.Invoke(this, new MessageEventArgs(model.AllergyCommitmentMessage));
             }
         }
 

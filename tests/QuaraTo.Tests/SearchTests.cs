@@ -158,6 +158,20 @@ namespace QuaraTo.Tests
         }
 
         [Fact]
+        public void TheCommitmentButtonShowsTheCommitmentBesideAPromo()
+        {
+            StartOnSearch();
+            SearchFor("62701");
+            Screen.WaitFor("Capitol Noodle");
+            Screen.Tap("Capitol Noodle");
+            var lines = Screen.WaitFor("== Capitol Noodle ==").ToList();
+            Assert.Equal("Order take-out by phone.", lines[lines.IndexOf("Take-out available") + 1]);
+
+            Screen.Tap("Our Allergy Commitment");
+            Screen.WaitFor("! Every noodle dish is made to order.");
+        }
+
+        [Fact]
         public void FavouriteSignedOutAsksToLogIn()
         {
             StartOnSearch();
