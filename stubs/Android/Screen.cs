@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -333,11 +334,11 @@ namespace AndroidHost
             }
         }
 
-        /// <summary>Splits "FIELD WORDS" at the longest field name that is on screen.</summary>
+        /// <summary>Splits "FIELD WORDS" at the longest field name that is on screen; a bare FIELD gets no words.</summary>
         static void Split(string rest, Type kind, Action<string, string> action)
         {
             var words = rest.Split(' ');
-            for (var i = words.Length - 1; i >= 1; i--)
+            for (var i = words.Length; i >= 1; i--)
             {
                 var field = string.Join(" ", words.Take(i));
                 if (Loop.Invoke(() => (kind == typeof(Picker) ? Field<Picker>(field) : (object)Field<InputView>(field)) != null))
@@ -559,6 +560,9 @@ namespace AndroidHost
                     line = text + ": " + (cell.On ? "on" : "off");
                     break;
             }
+            // A text's line breaks read as one space: it prints on one line, and a tap finds it so.
+            text = text == null ? null : Regex.Replace(text, @"\s*\n\s*", " ");
+            line = line == null ? null : Regex.Replace(line, @"\s*\n\s*", " ");
             if (!string.IsNullOrEmpty(line) || !string.IsNullOrEmpty(text))
             {
                 if (row != null)

@@ -92,7 +92,7 @@ namespace QuaraTo.Tests
         public void EachComfortAnswerSendsItsScore()
         {
             StartAndSearch(true);
-            var answers = new[] { "Extremely Comfortable", "Very Comfortable", "Somewhat Comfortable", "Somewhat Uncomfortable", "Uncomfortable Enough That I \nWould Choose to Eat Elsewhere" };
+            var answers = new[] { "Extremely Comfortable", "Very Comfortable", "Somewhat Comfortable", "Somewhat Uncomfortable", "Uncomfortable Enough That I Would Choose to Eat Elsewhere" };
             foreach (var answer in answers)
             {
                 Screen.Tap("Rate now");

@@ -132,7 +132,7 @@ namespace QuaraTo.Tests
             Screen.Tap("Lincoln Table");
 
             var lines = Screen.WaitFor("== Lincoln Table ==").ToList();
-            Assert.Equal(new[] { "Lincoln Table", "101 S 5th St\nSpringfield, IL 62701", "2175551000", "4.5", "(3 Ratings)" }, lines.Skip(1).Take(5));
+            Assert.Equal(new[] { "Lincoln Table", "101 S 5th St Springfield, IL 62701", "2175551000", "4.5", "(3 Ratings)" }, lines.Skip(1).Take(5));
             Assert.Equal(new[] { "Gluten", "4.3", "Peanut", "4.7", "Tree Nuts", "4.7" }, lines.SkipWhile(l => l != "Allergy-friendly for").Skip(1).Take(6));
             Assert.Equal(new[] { "Allergen Menu", "Badges", "Frying Dedicated", "Staff Trained", "Reviews", "bob" }, lines.SkipWhile(l => l != "Helpful links").Skip(1).Take(6));
             Assert.Contains("We came here", lines.Last(l => l.Contains("More...")));
