@@ -27,6 +27,18 @@ namespace QuaraTo.Tests
             Screen.Tap(choice);
         }
 
+        /// <summary>Opens Register from the landing page and fills in its form; a null leaves that field empty.</summary>
+        void FillInTheRegisterForm(string username, string password, string firstName, string lastName, string emailAddress)
+        {
+            Open("Register");
+            Screen.WaitFor("Zip code:");
+            Screen.Type("Username", username);
+            Screen.Type("Password", password);
+            Screen.Type("First name", firstName);
+            Screen.Type("Last name", lastName);
+            Screen.Type("Email address", emailAddress);
+        }
+
         [Fact]
         public void SkipShowsSearchAndTheNextStartOpensOnSearch()
         {
@@ -73,13 +85,7 @@ namespace QuaraTo.Tests
         {
             StartServer();
             StartApp();
-            Open("Register");
-            Screen.WaitFor("Zip code:");
-            Screen.Type("Username", "dave");
-            Screen.Type("Password", "dave-pass1");
-            Screen.Type("First name", "Dave");
-            Screen.Type("Last name", "Moss");
-            Screen.Type("Email address", "dave@example.org");
+            FillInTheRegisterForm("dave", "dave-pass1", "Dave", "Moss", "dave@example.org");
             Screen.Type("Zip code", "62701");
             Screen.WaitFor("Other Allergies");
             Screen.Tap("Peanut");
@@ -101,12 +107,7 @@ namespace QuaraTo.Tests
         {
             StartServer();
             StartApp();
-            Open("Register");
-            Screen.WaitFor("Zip code:");
-            Screen.Type("Username", "dave");
-            Screen.Type("Password", "short");
-            Screen.Type("First name", "Dave");
-            Screen.Type("Email address", "dave.example.org");
+            FillInTheRegisterForm("dave", "short", "Dave", null, "dave.example.org");
             Screen.Type("Zip code", "627");
             Screen.Tap("Register");
 
@@ -126,13 +127,7 @@ namespace QuaraTo.Tests
         {
             StartServer();
             StartApp();
-            Open("Register");
-            Screen.WaitFor("Zip code:");
-            Screen.Type("Username", "bob");
-            Screen.Type("Password", "bob-pass1");
-            Screen.Type("First name", "Robert");
-            Screen.Type("Last name", "Stone");
-            Screen.Type("Email address", "robert@example.org");
+            FillInTheRegisterForm("bob", "bob-pass1", "Robert", "Stone", "robert@example.org");
             Screen.WaitFor("Peanut");
             Screen.Tap("Peanut");
             Screen.Tap("Register");
