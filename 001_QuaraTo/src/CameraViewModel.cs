@@ -121,7 +121,7 @@ namespace QuaraTo
                 // showing.
                 ImageSource = null;
 
-                if (!CrossMedia.Current.IsCameraAvailable)
+                if (!CrossMedia.Current.IsCameraAvailable && takePicture)
                 {
                     Status = "No camera available";
                     return;
@@ -276,7 +276,11 @@ namespace QuaraTo
                     return;
                 }
 
-                var size = ConvertBytesToMegabytes(selectedFile.GetStream().Length);
+                double size;
+                using (var videoStream = selectedFile.GetStream())
+                {
+                    size = ConvertBytesToMegabytes(videoStream.Length);
+                }
 
                 VideoInfo = $"Your video size is {size} MB";
 
@@ -338,7 +342,7 @@ namespace QuaraTo
             SKEncodedOrigin orientation;
 
             // The codec is used only for its origin and is disposed before the full decode.
-            using (var inputStream = new SKManagedStream(_selectedFile.GetStream()))
+            using (var inputStream = new SKManagedStream(_selectedFile.GetStream(), true))
             {
                 using (var original = SKCodec.Create(inputStream))
                 {
@@ -349,6 +353,7 @@ namespace QuaraTo
             var bitmapPerfect = SKBitmap.Decode(_selectedFile.Path);
 
             var bitmap = HandleOrientation(bitmapPerfect, orientation);
+            _rotatedImage?.Dispose();
             _rotatedImage = SKImage.FromBitmap(bitmap);
 
             SKData d = _rotatedImage.Encode();
@@ -379,7 +384,10 @@ namespace QuaraTo
                         canvas.RotateDegrees(180, (float)(bitmap.Width / 2), (float)(bitmap.Height / 2));
                         // Draws from a copy because the canvas writes into the same pixels it
                         // reads.
-                        canvas.DrawBitmap(bitmap.Copy(), 0, 0);
+                        using (var copy = bitmap.Copy())
+                        {
+                            canvas.DrawBitmap(copy, 0, 0);
+                        }
                     }
 
                     return bitmap;

@@ -39,9 +39,7 @@ namespace QuaraTo
                 // an id and a bearer token.
                 if (!string.IsNullOrEmpty(id))
                 {
-                    // The id goes into the URL unescaped; an id holding '&' or '#' changes the
-                    // query.
-                    query = $"?id={id}";
+                    query = $"?id={Uri.EscapeDataString(id)}";
                 } else
                 {
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
@@ -51,10 +49,13 @@ namespace QuaraTo
 
                 try
                 {
-                    // The status code is never checked, so an error body that is valid JSON is
-                    // returned as if it succeeded.
+                    // An error status gives null, as any failed call does.
                     using (var response = await client.GetAsync(uri, cancellationToken).ConfigureAwait(false))
                     {
+                        if (!response.IsSuccessStatusCode)
+                        {
+                            return null;
+                        }
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         // A non-JSON or empty body makes Parse throw, which lands in the general
                         // catch and yields null.
@@ -242,8 +243,7 @@ namespace QuaraTo
                 }
 
                 var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/follow";
-                // The username is put into the URL unescaped.
-                var urix = $"{uri}?username={username}";
+                var urix = $"{uri}?username={Uri.EscapeDataString(username)}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
@@ -281,7 +281,7 @@ namespace QuaraTo
                 }
 
                 var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/unfollow";
-                var urix = $"{uri}?username={username}";
+                var urix = $"{uri}?username={Uri.EscapeDataString(username)}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
@@ -320,7 +320,7 @@ namespace QuaraTo
                 var query = string.Empty;
                 if (!string.IsNullOrEmpty(username))
                 {
-                    query = $"?username={username}";
+                    query = $"?username={Uri.EscapeDataString(username)}";
                 }
                 var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/avatar";
                 var urix = $"{uri}{query}";

@@ -399,7 +399,7 @@ namespace QuaraTo
                         // The service can return a body that only carries messages. Only the first
                         // message is checked, and its severity counts as an error when it starts
                         // with "error", ignoring case. Any other response is taken as success.
-                        if (result["messages"] != null && result["messages"][0] != null && result["messages"][0]["severity"] != null && ((string)result["messages"][0]["severity"]).ToLower().StartsWith("error") == true)
+                        if (result["messages"] != null && result["messages"].HasValues && result["messages"][0]["severity"] != null && ((string)result["messages"][0]["severity"]).ToLower().StartsWith("error") == true)
                         {
 
                             string errorMessage = (string)result["messages"][0]["message"];
@@ -433,6 +433,7 @@ namespace QuaraTo
                 IsBusy = false;
                 GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
                 Crashes.TrackError(ex);
+                AnswerQuestionsError.Invoke(this, new MessageErrorEventArgs(AEMessageError.OtherError, 1, "There was an issue submitting your review. Please try again."));
             }
 
         }

@@ -336,7 +336,7 @@ namespace QuaraTo.Services
                         // The result is biased so that results within the viewport are preferred.
                         // The result is restricted so that only results within the viewport are returned.
                         requestUrl = string.Format(QuaraToApp.GeocodeBaseUrl + "/maps/api/geocode/json?address="
-                            + SearchLocation + ",us&key=YOUR_GOOGLE_API_KEY");
+                            + Uri.EscapeDataString(SearchLocation) + ",us&key=YOUR_GOOGLE_API_KEY");
 
                         //for Google Search ZipCode turn exact search on
                         //   https://developers.google.com/maps/documentation/geocoding/intro#required-parameters
@@ -345,9 +345,9 @@ namespace QuaraTo.Services
                         if (!Regex.Match(SearchLocation, UsZipCodeRegExp).Success)
                         {
                             // Only zip codes keep the ",us" suffix from the first URL; any other
-                            // text is sent as typed.
+                            // text is sent as typed, escaped for the query.
                             requestUrl = string.Format(QuaraToApp.GeocodeBaseUrl + "/maps/api/geocode/json?address="
-                                + SearchLocation + "&key=YOUR_GOOGLE_API_KEY");
+                                + Uri.EscapeDataString(SearchLocation) + "&key=YOUR_GOOGLE_API_KEY");
                         }
 
                         using (HttpResponseMessage response = await client.GetAsync(requestUrl, cancellationToken).ConfigureAwait(false))
