@@ -146,14 +146,15 @@ namespace QuaraTo
             }
             catch (Exception ex)
             {
-                // Exceptions are reported to analytics and crash tracking only; LoginFailure is
-                // not raised, so the screen stays as it is.
+                // Exceptions are reported to analytics and crash tracking, and the user gets the
+                // fixed failure message.
                 if (IsBusy)
                 {
                     IsBusy = false;
                 }
                 GoogleAnalytics.Current.Tracker.SendException(ex.ToString(), false);
                 Crashes.TrackError(ex);
+                LoginFailure.Invoke(this, new MessageErrorEventArgs(AEMessageError.LoginError, 100, "Login Unsuccessful! Please check your username and password."));
             }
         }
 

@@ -18,10 +18,10 @@ namespace QuaraTo
             {
                 using (var client = new HttpClient(handler))
                 {
-                    var uri = string.Format("{0}?username={1}&password={2}", apiCall, System.Web.HttpUtility.UrlEncode(username), System.Web.HttpUtility.UrlEncode(password));
+                    var content = new StringContent(Newtonsoft.Json.Linq.JToken.FromObject(new { username, password }).ToString(), System.Text.Encoding.UTF8, "application/json");
                     try
                     {
-                        using (var response = await client.GetAsync(uri, cancellationToken).ConfigureAwait(false))
+                        using (var response = await client.PostAsync(apiCall, content, cancellationToken).ConfigureAwait(false))
                         {
                             var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             return result;
@@ -53,7 +53,7 @@ namespace QuaraTo
 
                 using (var client = new HttpClient(handler))
                 {
-                    var c = string.Format("{0}?provider={1}&token={2}&secret={2}&username={3}&access_token={4}&refresh_token={5}&id_token={6}&email={7}", apiCall, login.Provider, login.Username, System.Web.HttpUtility.UrlEncode(login.Secret), 
+                    var c = string.Format("{0}?provider={1}&token={2}&secret={3}&username={2}&access_token={4}&refresh_token={5}&id_token={6}&email={7}", apiCall, login.Provider, login.Username, System.Web.HttpUtility.UrlEncode(login.Secret), 
                         login.Token.AccessToken, login.Token.RefreshToken, login.Token.IDToken, System.Web.HttpUtility.UrlEncode(login.Token.Email));
                     try
                     {
@@ -255,8 +255,8 @@ namespace QuaraTo
                     try
                     {
                         var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/changepassword";
-                        var uri = string.Format("{0}?oldpassword={1}&newpassword={2}", apiCall, System.Web.HttpUtility.UrlEncode(oldpassword), System.Web.HttpUtility.UrlEncode(newpassword));
-                        var content = new StringContent("", System.Text.Encoding.UTF8, "application/json");
+                        var uri = string.Format("{0}", apiCall);
+                        var content = new StringContent(Newtonsoft.Json.Linq.JToken.FromObject(new { oldpassword, newpassword }).ToString(), System.Text.Encoding.UTF8, "application/json");
                         client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", bearer_access_token);
                         using (var response = await client.PostAsync(uri, content, cancellationToken).ConfigureAwait(false))
                         {

@@ -228,11 +228,8 @@ namespace QuaraTo
 
 
 
-                    // The bound is checked against the count of rows (4), so index 4 would pass
-                    // the test, but rows fill only three badges at a time and the tenth badge
-                    // switches to the "Other Allergies" branch, so the index stays within 0 to 3
-                    // when at most ten badges are laid out.
-                    if (AllergyLayoutCurrentStack <= AllergyLayoutMaxStacks)
+                    // Badges past the fourth row are left out, as there is no row for them.
+                    if (AllergyLayoutCurrentStack < AllergyLayoutMaxStacks)
                     {
 
                        stackedLayouts[AllergyLayoutCurrentStack].Children.Insert(AllergyLayoutCurrentNumber, allergenStackLayout);
@@ -242,12 +239,13 @@ namespace QuaraTo
 
 
                         // A row holds three badges: after the third (number 3) the row is attached
-                        // to the outer layout at its own index and the next row starts at position
-                        // 0.
+                        // to the outer layout at its own index, unless the "Other Allergies" button
+                        // attached it already, and the next row starts at position 0.
                         if (AllergyLayoutCurrentNumber > 2)
                         {
                             StackLayout slRowToAdd = stackedLayouts[AllergyLayoutCurrentStack];
-                            QuaraToAllergensLayout.Children.Insert(AllergyLayoutCurrentStack, slRowToAdd);
+                            if (!QuaraToAllergensLayout.Children.Contains(slRowToAdd))
+                                QuaraToAllergensLayout.Children.Insert(AllergyLayoutCurrentStack, slRowToAdd);
                             AllergyLayoutCurrentNumber = 0;
                             AllergyLayoutCurrentStack += 1;
                         }
@@ -276,6 +274,12 @@ namespace QuaraTo
                             QuaraToAllergensLayout.Children.Insert(AllergyLayoutCurrentStack, slRowToAdd);
                         }
                     }
+                }
+
+                // A last row left part-filled, with no "Other Allergies" button, is attached too.
+                if (AllergyLayoutCurrentStack < AllergyLayoutMaxStacks && AllergyLayoutCurrentNumber > 0 && !QuaraToAllergensLayout.Children.Contains(stackedLayouts[AllergyLayoutCurrentStack]))
+                {
+                    QuaraToAllergensLayout.Children.Insert(AllergyLayoutCurrentStack, stackedLayouts[AllergyLayoutCurrentStack]);
                 }
             }
         }

@@ -67,12 +67,12 @@ namespace QuaraTo
 			{
 				IProfileService profileService = Resolver.Resolve<IProfileService>();
 
+				if (QuaraToApp.MyProfileAllergens == null)
+				{
+					QuaraToApp.MyProfileAllergens = new List<string>();
+				}
 				if (allergenVM.IsSelected)
 				{
-					if (QuaraToApp.MyProfileAllergens == null)
-					{
-						QuaraToApp.MyProfileAllergens = new List<string>();
-					}
 					if (!QuaraToApp.MyProfileAllergens.Contains(allergenVM.AllergenName))
 					{
 						QuaraToApp.MyProfileAllergens.Add(allergenVM.AllergenName);
@@ -80,8 +80,6 @@ namespace QuaraTo
 				}
 				else
 				{
-					// Unlike the selected branch, this does not create the list, so deselecting
-					// with no profile list loaded throws.
 					if (QuaraToApp.MyProfileAllergens.Contains(allergenVM.AllergenName))
 					{
 						QuaraToApp.MyProfileAllergens.Remove(allergenVM.AllergenName);
@@ -135,7 +133,7 @@ namespace QuaraTo
 				}
 				else
 				{
-					if (QuaraToApp.MySearchAllergens.Contains(allergenVM.AllergenName))
+					if (QuaraToApp.MySearchAllergens != null && QuaraToApp.MySearchAllergens.Contains(allergenVM.AllergenName))
 					{
 						QuaraToApp.MySearchAllergens.Remove(allergenVM.AllergenName);
 					}

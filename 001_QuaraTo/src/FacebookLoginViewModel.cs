@@ -39,7 +39,8 @@ namespace QuaraTo
                 // Call the helper function which will log in with the info we got from OAuth
                 // and continue the flow accordingly.
 
-                this.CompleteSocialLogin(oAuth).ConfigureAwait(false);
+                // A failed login ends the flow as a cancelled one, so its caller is not left waiting.
+                this.CompleteSocialLogin(oAuth).ContinueWith(t => this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.SocialLoginCancelled, OAuthResponse = null }), TaskContinuationOptions.OnlyOnFaulted);
 
             });
 
@@ -50,8 +51,9 @@ namespace QuaraTo
                 }, () => { });
 
 
-                // A cancelled OAuth leaves both subscriptions in place; only CompleteSocialLogin
-                // removes them.
+                // A cancelled OAuth ends the flow too, so both subscriptions are removed.
+                MessagingCenter.Unsubscribe<OAuthResponse>(this, "FacebookLoginCompleted");
+                MessagingCenter.Unsubscribe<OAuthResponse>(this, "FacebookLoginNotCompleted");
                 this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.SocialLoginCancelled, OAuthResponse = null });
 
 
@@ -65,8 +67,7 @@ namespace QuaraTo
         {
                var loginTask = Resolver.Resolve<IAccountService>().LoginWithAsync(oauthResponse.Provider, oauthResponse.AccessToken, oauthResponse.Secret, new CancellationToken(false));
 
-                // Reading Result blocks until the login call finishes, rather than awaiting it.
-                var jsonObj = JOjbectToDtoConverter.ConvertToAccount(loginTask.Result);
+                var jsonObj = JOjbectToDtoConverter.ConvertToAccount(await loginTask);
                  if (jsonObj.data != null)
                 {
                     Settings.BearerAccessToken = jsonObj.data.access_token;
@@ -92,11 +93,15 @@ namespace QuaraTo
                     MessagingCenter.Unsubscribe<OAuthResponse>(this, "FacebookLoginCompleted");
                     MessagingCenter.Unsubscribe<OAuthResponse>(this, "FacebookLoginNotCompleted");
                     // An Error message with no text is taken to mean the social account has no
-                    // user yet, so registration gets the OAuth data; any other failure sets no
-                    // result.
+                    // user yet, so registration gets the OAuth data; any other failure ends the
+                    // flow as a cancelled one.
                     if ((error != null) && (error.message == null))
                     {
                         this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.Registration, OAuthResponse = oauthResponse });
+                    }
+                    else
+                    {
+                        this.TaskCompletionSource.TrySetResult(new WhereToGoNextForSocialFlow() { WhereToGoNext = WhereToGoNext.SocialLoginCancelled, OAuthResponse = null });
                     }
                 }
         }

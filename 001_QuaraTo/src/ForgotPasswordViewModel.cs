@@ -68,12 +68,12 @@ namespace QuaraTo
             var errors = this.CheckForErrors();                     // check for errors, ie correct information
             if (errors.Count == 0)
             {
-                // The OK message is shown whenever the request task finishes, including when it
-                // faulted, since IsCompleted is also true for faulted tasks.
+                // The OK message is shown only when the request ran to completion with an answer;
+                // a failed request (null) gets a warning instead.
                 await _accountService.RecoverAsync(this.EmailAddress, new CancellationToken(false)).ContinueWith((r) =>
                 {
                     IsBusy = false;
-                    if (r.IsCompleted)
+                    if (r.Status == TaskStatus.RanToCompletion && r.Result != null)
                     {
                         // ContinueWith may run off the UI thread, so the message handler is
                         // marshalled to the main thread.
@@ -82,6 +82,10 @@ namespace QuaraTo
                             this.GenericOKMessageToUser.Invoke(this, new MessageEventArgs("Please check your e-mail for the password recovery link."));
 
                         });
+                    }
+                    else
+                    {
+                        Device.BeginInvokeOnMainThread(() => this.WarningMessageToUser.Invoke(this, new MessageEventArgs("Password recovery was unsuccessful. Please check your e-mail address and try again.")));
                     }
                 });
             }

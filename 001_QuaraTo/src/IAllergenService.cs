@@ -67,7 +67,8 @@ namespace QuaraTo
             list.Add(new AllergenModel_Old { Id = 109, AllergenName = "Shellfish", AllergenImage = "shellfish", DisplayOrder = 9 });
             list.Add(new AllergenModel_Old { Id = 110, AllergenName = "Soy", AllergenImage = "soy", DisplayOrder = 10 });
 
-            var returnedlist = Newtonsoft.Json.Linq.JObject.FromObject(list) as Newtonsoft.Json.Linq.JObject;
+            // Shaped as the server's answer: {"data":[{"_id","name","order"}]}.
+            var returnedlist = Newtonsoft.Json.Linq.JObject.FromObject(new { data = list.ConvertAll(a => new { _id = a.Id.ToString(), name = a.AllergenName, order = a.DisplayOrder }) });
 
             return returnedlist;
         }

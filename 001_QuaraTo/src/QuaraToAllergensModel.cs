@@ -39,7 +39,7 @@ namespace QuaraTo {
                     var jsonObject = allergens.Result as JObject;
                     // If the first message's severity starts with "error", in any case,
                     // deserialization is skipped.
-                    if(jsonObject != null && jsonObject["messages"] != null && jsonObject["messages"][0] != null && jsonObject["messages"][0]["severity"] != null && ((string)jsonObject["messages"][0]["severity"]).ToLower().StartsWith("error") == true)
+                    if(jsonObject != null && jsonObject["messages"] != null && jsonObject["messages"].HasValues && jsonObject["messages"][0]["severity"] != null && ((string)jsonObject["messages"][0]["severity"]).ToLower().StartsWith("error") == true)
                     {
                         //we do nothing because we will get a severity of error at some timesand we know how to handle it
                     }
@@ -47,7 +47,7 @@ namespace QuaraTo {
                     {
                         if (!string.IsNullOrWhiteSpace(jsonObject.ToString()))
                         {
-                            _ = Task.Run<AllergenDto>(() =>
+                            var fetched = Task.Run<AllergenDto>(() =>
                             {
                                 return JsonConvert.DeserializeObject<AllergenDto>(jsonObject.ToString(),
                                          new JsonSerializerSettings
@@ -60,6 +60,8 @@ namespace QuaraTo {
                                              }
                                          });
                             }).Result;
+                            // The fetched allergens join the passed-in list, which fills both lists below.
+                            fetched?.data?.ForEach(a => allergensList.Add(new AllergenModel { _id = a._id, name = a.name, order = a.order }));
                         }
                     }
 

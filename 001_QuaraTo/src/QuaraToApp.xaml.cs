@@ -683,10 +683,11 @@ namespace QuaraTo
 						// profile list only, never to the search list. When
 						// Settings.SearchAllergensOverride is set, the search list is left as
 						// restored by SetupPreferences.
-						if (QuaraToApp.QuaraToAllergensAll != null && QuaraToApp.QuaraToAllergensAll.data.Where(x => x.order != 999999 && x.name == allergen.AllergenName).Any() && !Settings.SearchAllergensOverride)
+						if (QuaraToApp.QuaraToAllergensAll != null && QuaraToApp.QuaraToAllergensAll.data.Where(x => x.order != 999999 && x.name == allergen.AllergenName).Any() && !Settings.SearchAllergensOverride && !MySearchAllergens.Contains(allergen.AllergenName))
 						{
 							// This appends to the list that SetupPreferences restored in the
-							// constructor, so MySearchAllergens is already non-null here.
+							// constructor, so MySearchAllergens is already non-null here; a name
+							// restored from the last run is not added again.
 							MySearchAllergens.Add(allergen.AllergenName);
 						}
 					}
@@ -730,7 +731,7 @@ namespace QuaraTo
 						MyProfileAllergens.Add(allergen.AllergenName);
 
 						if(QuaraToApp.QuaraToAllergensAll == null) {
-							var tempDto = QuaraToApp.AllergenService.GetAllergensAsync("").Result;
+							var tempDto = await QuaraToApp.AllergenService.GetAllergensAsync("");
 							QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(tempDto);
 						} 
 
@@ -767,7 +768,7 @@ namespace QuaraTo
 				return async () =>
 				{
 					if(QuaraToApp.QuaraToAllergensAll == null) {
-						var tempDto = QuaraToApp.AllergenService.GetAllergensAsync("").Result;
+						var tempDto = await QuaraToApp.AllergenService.GetAllergensAsync("");
 						QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(tempDto);
 					}
 
@@ -788,7 +789,7 @@ namespace QuaraTo
 					try
 					{
 					if(QuaraToApp.QuaraToBadgesAll == null) {
-						JObject x = QuaraToApp.BadgeService.GetAllBadgesAsync().Result;
+						JObject x = await QuaraToApp.BadgeService.GetAllBadgesAsync();
 						// A null response leaves QuaraToBadgesAll null, so the next call fetches
 						// the badges again.
 						if(x != null) QuaraToApp.QuaraToBadgesAll = JOjbectToDtoConverter.ConvertToBadgesData(x);

@@ -1506,9 +1506,10 @@ namespace QuaraTo
             this.Advanced5Link = string.Empty;
 
             this.Advanced1Display = false;
-            this.Advanced3Link = string.Empty;
-            this.Advanced4Link = string.Empty;
-            this.Advanced5Link = string.Empty;
+            this.Advanced2Display = false;
+            this.Advanced3Display = false;
+            this.Advanced4Display = false;
+            this.Advanced5Display = false;
 
             // A null or empty AdvancedLinks list leaves every slot cleared. With more than five
             // entries, only the first five are shown and the rest are ignored.

@@ -36,7 +36,7 @@ namespace QuaraTo
         {
             // Every change of ItemsSource discards all cards and builds them again from the start.
             Children.Clear();
-            if (ItemsSource.Count > 0)
+            if (ItemsSource != null && ItemsSource.Count > 0)
             {
                 foreach (RestaurantReviewViewModel reviewItem in ItemsSource)
                 {

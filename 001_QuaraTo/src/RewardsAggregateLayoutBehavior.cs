@@ -29,12 +29,17 @@ namespace QuaraTo
                     // CancellationToken can never be cancelled.
                     var s = await Resolver.Resolve<IRecognitionService>().GetRewardsAsync(new CancellationToken());
                     var RewardsData = JOjbectToDtoConverter.ConvertToRewardsData(s);
+                    // A context set again while the definitions were fetched builds the rows itself.
+                    if (slControl.BindingContext != vm)
+                    {
+                        return;
+                    }
 
                     foreach (var item in vm)
                     {
                         // The description comes from the first definition whose name equals
-                        // item.Name.
-                        var lb = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = Color.White, Text = $"{RewardsData.data.Find(x => x.name == item.Name).description} ({item.Count})", HorizontalOptions = LayoutOptions.Start, FontAttributes = FontAttributes.Bold };
+                        // item.Name; with no such definition, or none fetched, the name itself is shown.
+                        var lb = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = Color.White, Text = $"{RewardsData?.data?.Find(x => x.name == item.Name)?.description ?? item.Name} ({item.Count})", HorizontalOptions = LayoutOptions.Start, FontAttributes = FontAttributes.Bold };
                         // EndAndExpand pushes the points to the row's right edge.
                         var lb2 = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = Color.White, Text = $"{item.Points}", HorizontalOptions = LayoutOptions.EndAndExpand };
 

@@ -517,13 +517,12 @@ namespace QuaraTo
 								"User-Agent",
 								"Mozilla/5.0 (Windows NT 6.1) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/29.0.1547.76 Safari/537.36");
 
-							// ConfigureAwait(false) means AdHtmlSource is assigned off the UI
-							// thread.
-							using (var response = await client.GetAsync(formattedURI).ConfigureAwait(false))
+							// The awaits resume on the UI thread, where AdHtmlSource is assigned.
+							using (var response = await client.GetAsync(formattedURI))
 							{
 								if (response.IsSuccessStatusCode)
 								{
-									var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+									var result = await response.Content.ReadAsStringAsync();
 									AdHtmlSource = new HtmlWebViewSource
 									{
 										Html = result
@@ -568,11 +567,11 @@ namespace QuaraTo
 							var formattedURI = string.Format("https://{0}.restaurant-ads.example/wp-content/ads/android_ad.html", QuaraToApp.UrlSubDomain);
 							formattedURI = formattedURI + "?ts=" + adTimestamp;
 
-							using (var response = await client.GetAsync(formattedURI).ConfigureAwait(false))
+							using (var response = await client.GetAsync(formattedURI))
 							{
 								if (response.IsSuccessStatusCode)
 								{
-									var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
+									var result = await response.Content.ReadAsStringAsync();
 									AdHtmlSource = new HtmlWebViewSource
 									{
 										Html = result

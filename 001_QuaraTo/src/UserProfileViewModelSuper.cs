@@ -218,7 +218,7 @@ namespace QuaraTo
             // builders share this cache, so whichever runs first fills it and later calls reuse
             // it.
             if (QuaraToApp.QuaraToAllergensAll == null)
-                QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(Resolver.Resolve<IAllergenService>().GetAllergensAsync("").Result);
+                QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(await Resolver.Resolve<IAllergenService>().GetAllergensAsync(""));
 
             // If the cache or its data is still null after loading, nothing is added and an empty
             // list is returned.
@@ -274,7 +274,7 @@ namespace QuaraTo
             var tempAllergiesList = new List<AllergenDetailViewModel>();
 
             if (QuaraToApp.QuaraToAllergensAll == null)
-                QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(Resolver.Resolve<IAllergenService>().GetAllergensAsync("").Result);
+                QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(await Resolver.Resolve<IAllergenService>().GetAllergensAsync(""));
 
             if (QuaraToApp.QuaraToAllergensAll != null && QuaraToApp.QuaraToAllergensAll.data != null)
             {

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -70,7 +71,11 @@ namespace QuaraTo
                         await PopAsync(animated);
                     }
                     page.BindingContext = null;
-                    _implementor.RemovePage(page);
+                    // A page popped just above is no longer in the stack to remove.
+                    if (_implementor.NavigationStack.Contains(page))
+                    {
+                        _implementor.RemovePage(page);
+                    }
                     return;
                 }
             }

@@ -50,12 +50,13 @@ namespace QuaraToServer
             var api = app.MapGroup("/api/v1");
 
             // ---- account ----
-            api.MapGet("/account/login", (HttpRequest r) =>
+            api.MapPost("/account/login", async (HttpRequest r) =>
             {
+                var b = await Body(r);
                 lock (s)
                 {
-                    var a = s.Find(Q(r, "username"));
-                    if (a == null || a.Password == null || a.Password != Q(r, "password"))
+                    var a = s.Find(S(b, "username"));
+                    if (a == null || a.Password == null || a.Password != S(b, "password"))
                     {
                         return Store.Fail(400, "invalid_grant", "The user name or password is incorrect.");
                     }
@@ -102,8 +103,9 @@ namespace QuaraToServer
                     });
                 }
             });
-            api.MapPost("/account/changepassword", (HttpRequest r) =>
+            api.MapPost("/account/changepassword", async (HttpRequest r) =>
             {
+                var b = await Body(r);
                 lock (s)
                 {
                     var a = s.Caller(r);
@@ -111,11 +113,11 @@ namespace QuaraToServer
                     {
                         return Store.Fail(401, "unauthorized", "Please sign in.");
                     }
-                    if (a.Password != Q(r, "oldpassword") || Q(r, "newpassword") == "")
+                    if (a.Password != S(b, "oldpassword") || string.IsNullOrEmpty(S(b, "newpassword")))
                     {
                         return Store.Fail(400, "invalid_password", "The old password is incorrect or the new one is empty.");
                     }
-                    a.Password = Q(r, "newpassword");
+                    a.Password = S(b, "newpassword");
                     return Store.Out(new { data = new { username = a.Username } });
                 }
             });

@@ -72,7 +72,8 @@ namespace QuaraTo.Tests
         /// <summary>Signs the user in on the server stand-in (password user + "-pass1"): the app starts with the token, and Api sends it.</summary>
         protected void SignInOnServer(string user)
         {
-            Settings.BearerAccessToken = (string)GetJson("account/login?username=" + user + "&password=" + user + "-pass1")["data"]["access_token"];
+            var login = new StringContent("{\"username\":\"" + user + "\",\"password\":\"" + user + "-pass1\"}", System.Text.Encoding.UTF8, "application/json");
+            Settings.BearerAccessToken = (string)JObject.Parse(Api.PostAsync("account/login", login).Result.Content.ReadAsStringAsync().Result)["data"]["access_token"];
             Api.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Settings.BearerAccessToken);
         }
 

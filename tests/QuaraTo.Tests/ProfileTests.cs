@@ -5,7 +5,9 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using AndroidHost;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
+using QuaraToServer;
 using SkiaSharp;
 using Xunit;
 
@@ -32,8 +34,10 @@ namespace QuaraTo.Tests
         [Fact]
         public void MyProfileShowsRewardsAndRestaurantsAndOpensOne()
         {
-            StartServer();
+            // The share reward has no definition: its row shows the reward's name.
+            StartServer().Services.GetRequiredService<Store>().Seed["rewards"].AsArray().RemoveAt(1);
             SignInOnServer("alice");
+            Api.PostAsync("recognition/share", new StringContent("{\"Item\":\"https://quarato.example\"}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
             Api.PostAsync("profile/addfavoriterestaurant?id=r02", null).Result.EnsureSuccessStatusCode();
             var review = "{\"accommodationRating\":4,\"comfortabilityRating\":4,\"knowledgabilityRating\":5}";
             Api.PutAsync("review?restaurantid=r03", new StringContent(review, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
@@ -41,8 +45,8 @@ namespace QuaraTo.Tests
             StartApp();
 
             var lines = Screen.WaitFor("Route 66 Diner").ToList();
-            Assert.Equal(new[] { "alice", "Alice Walker", "Points: 10", "Helpful: 0", "[Edit Profile]" }, lines.Skip(2).Take(5));
-            Assert.Equal(new[] { "Reviewed a restaurant (1)", "10" }, lines.SkipWhile(l => l != "Rewards").Skip(1).Take(2));
+            Assert.Equal(new[] { "alice", "Alice Walker", "Points: 15", "Helpful: 0", "[Edit Profile]" }, lines.Skip(2).Take(5));
+            Assert.Equal(new[] { "share (1)", "5", "Reviewed a restaurant (1)", "10" }, lines.SkipWhile(l => l != "Rewards").Skip(1).Take(4));
             Assert.Equal("Capitol Noodle", lines.SkipWhile(l => l != "Favorite Restaurants").ElementAt(1));
             var rated = lines.SkipWhile(l => l != "Rated Restaurants").ToList();
             Assert.Contains("Lincoln Table", rated);

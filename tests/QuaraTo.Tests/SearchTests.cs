@@ -218,6 +218,36 @@ namespace QuaraTo.Tests
             Assert.Equal(new[] { "Fish" }, QuaraToApp.MySearchAllergens);
         }
 
+        [Fact]
+        public void ASignedInUsersSearchAllergensSurviveARestartOnce()
+        {
+            StartOnSearch("alice");
+            WaitUntil(() => QuaraToApp.MySearchAllergens.Count == 2);
+            Screen.Sleep();
+            RestartApp();
+
+            Screen.WaitFor("Mustard");
+            WaitUntil(() => QuaraToApp.AEUserProfile != null);
+            Assert.Equal(new[] { "Peanut", "Tree Nuts" }, QuaraToApp.MySearchAllergens);
+        }
+
+        [Fact]
+        public void TheAllergenTilesFillRowsOfThreeForAnyCount()
+        {
+            StartOnSearch();
+            foreach (var (count, rows) in new[] { (8, new[] { 3, 3, 2 }), (12, new[] { 3, 3, 3, 4 }), (13, new[] { 3, 3, 3, 4 }) })
+            {
+                var laidOut = MainLoop.Current.Invoke(() =>
+                {
+                    var vm = new RegisterUserViewModel { AEAllergens2 = Enumerable.Range(1, count).Select(i => new AllergenDetailViewModel { AllergenName = "A" + i, AllowClickable = true }).ToList() };
+                    var layout = new StackLayout();
+                    CommonProfileBindings.SetupAllergenLayout(vm, layout, true).Wait();
+                    return layout.Children.Select(r => ((StackLayout)r).Children.Count).ToArray();
+                });
+                Assert.Equal(rows, laidOut);
+            }
+        }
+
         [Theory]
         [InlineData(null, true)]
         [InlineData(-23.9, false)]
@@ -251,6 +281,12 @@ namespace QuaraTo.Tests
             Assert.Equal(new[] { "redstarfull", "redstarfull", "redstarhalf", "emptystarfull", "emptystarfull" },
                 new[] { rated.OverallRatingStar1, rated.OverallRatingStar2, rated.OverallRatingStar3, rated.OverallRatingStar4, rated.OverallRatingStar5 });
             Assert.Equal("redstarfull", rated.ChainRatingStar5);
+
+            rated.AdvancedLinks = Enumerable.Range(1, 4).Select(i => new RestaurantLinksViewModel { Title = "Menu " + i, Url = "https://menus.example/" + i }).ToList();
+            rated.Setup();
+            rated.AdvancedLinks = rated.AdvancedLinks.Take(1).ToList();
+            rated.Setup();
+            Assert.Equal(new[] { true, false, false, false, false }, new[] { rated.Advanced1Display, rated.Advanced2Display, rated.Advanced3Display, rated.Advanced4Display, rated.Advanced5Display });
         }
 
         [Fact]

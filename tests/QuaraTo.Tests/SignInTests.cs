@@ -153,6 +153,11 @@ namespace QuaraTo.Tests
             Screen.Tap("Submit");
 
             Screen.WaitFor("! Please check your e-mail for the password recovery link.");
+            Screen.Answer("OK");
+            Screen.Type("Email address", "nobody@example.org");
+            Screen.Tap("Submit");
+
+            Screen.WaitFor("! Password recovery was unsuccessful. Please check your e-mail address and try again.");
         }
 
         [Fact]
@@ -220,6 +225,17 @@ namespace QuaraTo.Tests
 
             WaitUntil(() => Shown().SkipWhile(l => l != "== Twitter ==").Contains("== QuaraTo =="));
             Assert.Equal("== QuaraTo ==", Screen.Lines()[0]);
+            Assert.Equal("", Settings.BearerAccessToken);
+        }
+
+        [Fact]
+        public void FacebookWithNoAnswerFromTheServerReturnsToTheChoices()
+        {
+            Environment.SetEnvironmentVariable("QUARATO_FACEBOOK_IDENTITY", "fb-carol-token,carol@example.org,Carol,Reed");
+            StartApp();
+            Open("Facebook");
+
+            WaitUntil(() => Shown().SkipWhile(l => l != "== Facebook ==").Contains("== QuaraTo =="));
             Assert.Equal("", Settings.BearerAccessToken);
         }
 
