@@ -227,7 +227,8 @@ namespace QuaraTo.Tests
             RestartApp();
 
             Screen.WaitFor("Mustard");
-            WaitUntil(() => QuaraToApp.AEUserProfile != null);
+            // The badges load once the profile has loaded at start.
+            WaitUntil(() => QuaraToApp.QuaraToBadgesAll != null);
             Assert.Equal(new[] { "Peanut", "Tree Nuts" }, QuaraToApp.MySearchAllergens);
         }
 

@@ -17,6 +17,8 @@ namespace QuaraTo.Tests
 
             StartApp();
             Screen.WaitFor("Mustard");
+            // The badges load in the background once the app has started.
+            WaitUntil(() => QuaraToApp.QuaraToBadgesAll != null);
 
             Assert.Equal(new[] { "Frying Dedicated", "Staff Trained", "Allergen Menu", "Gluten Free Kitchen" }, QuaraToApp.QuaraToBadgesAll.data.Select(b => b.name));
             Assert.Equal(12, QuaraToApp.QuaraToAllergensAll.data.Count);
