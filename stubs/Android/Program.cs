@@ -1,4 +1,4 @@
-// Stands in for Android launching the app: compiled into 002_QuaraToDroid as its Main. It
+// Stands in for Android launching the app: compiled into QuaraTo.Droid as its Main. It
 // plugs the app's FastCellCache into the screen's list renderer, starts MainActivity, and reads
 // the screen's commands from standard input until quit.
 using System;
