@@ -5,7 +5,7 @@ using Xunit;
 namespace QuaraTo.Tests
 {
     /// <summary>
-    /// Issue 9: the reviews on a restaurant's detail page (Lincoln Table: alice's long comment and
+    /// The reviews on a restaurant's detail page (Lincoln Table: alice's long comment and
     /// two reviews by bob): see more, helpful, report, follow, the signed-out warning and the
     /// reviewer's profile.
     /// </summary>

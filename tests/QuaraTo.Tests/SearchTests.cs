@@ -10,7 +10,7 @@ using Xunit;
 namespace QuaraTo.Tests
 {
     /// <summary>
-    /// Issue 7: the search page, the results list, a restaurant's detail, its actions, the
+    /// The search page, the results list, a restaurant's detail, its actions, the
     /// favourites and the kept search allergens; and the rules they rest on.
     /// </summary>
     public class SearchTests : AppTest

@@ -5,7 +5,7 @@ using Xunit;
 namespace QuaraTo.Tests
 {
     /// <summary>
-    /// Issue 5: the setting points the app at the server stand-in.
+    /// The setting points the app at the server stand-in.
     /// </summary>
     public class ServerTests : AppTest
     {
