@@ -106,21 +106,21 @@ namespace QuaraTo
             {
                 //***** This is the the call that gets data from the WEB SERVICE
                 var jsonResult = await AccountService.LoginAsync(this.Username, this.Password, cancellationToken);
-                var jsonObj = JOjbectToDtoConverter.ConvertToAccount(jsonResult);
+                var account = JOjbectToDtoConverter.ConvertToAccount(jsonResult);
                 // A response with data means success; otherwise the server's messages list carries
                 // the reason.
-                if (jsonObj.data != null)
+                if (account.data != null)
                 {
                     IsBusy = false;
 
                     // The token is written both to persisted Settings and to the in-memory app
                     // settings, so both stay in step for this session and the next launch.
-                    Settings.BearerAccessToken = jsonObj.data.access_token;
+                    Settings.BearerAccessToken = account.data.access_token;
                     Settings.LoggedInUserName = Username;
 
                     Settings.SkipRegistration = true;
                     QuaraToApp.QuaraToAppSettings.DidJustLogIn = true;
-                    QuaraToApp.QuaraToAppSettings.BearerAccessToken = jsonObj.data.access_token;
+                    QuaraToApp.QuaraToAppSettings.BearerAccessToken = account.data.access_token;
                     QuaraToApp.QuaraToAppSettings.SkipRegistration = true;
                     // The profile is loaded before the result is set, so the next page sees a
                     // loaded user.
@@ -135,7 +135,7 @@ namespace QuaraTo
                     IsBusy = false;
                     // Only the first message with severity "Error" is shown; with no such message,
                     // or one without text, the fixed message and code 100 are used.
-                    var error = jsonObj.messages.Find(x => x.severity == "Error");
+                    var error = account.messages.Find(x => x.severity == "Error");
                     if (error != null && error.message != null)
                         LoginFailure.Invoke(this, new MessageErrorEventArgs(AEMessageError.LoginError, error.code, error.message.error_description));
                     else

@@ -53,11 +53,11 @@ namespace QuaraTo
 
                 using (var client = new HttpClient(handler))
                 {
-                    var c = string.Format("{0}?provider={1}&token={2}&secret={3}&username={2}&access_token={4}&refresh_token={5}&id_token={6}&email={7}", apiCall, login.Provider, login.Username, System.Web.HttpUtility.UrlEncode(login.Secret), 
+                    var url = string.Format("{0}?provider={1}&token={2}&secret={3}&username={2}&access_token={4}&refresh_token={5}&id_token={6}&email={7}", apiCall, login.Provider, login.Username, System.Web.HttpUtility.UrlEncode(login.Secret), 
                         login.Token.AccessToken, login.Token.RefreshToken, login.Token.IDToken, System.Web.HttpUtility.UrlEncode(login.Token.Email));
                     try
                     {
-                        using (var response = await client.GetAsync(c, cancellationToken).ConfigureAwait(false))
+                        using (var response = await client.GetAsync(url, cancellationToken).ConfigureAwait(false))
                         {
                             var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             return result;
@@ -90,10 +90,10 @@ namespace QuaraTo
 
                 using (var client = new HttpClient(handler))
                 {
-                    var c = string.Format("{0}?provider={1}&token={2}&secret={3}", apiCall, provider, token, secret);
+                    var url = string.Format("{0}?provider={1}&token={2}&secret={3}", apiCall, provider, token, secret);
                     try
                     {
-                        using (var response = await client.GetAsync(c, cancellationToken).ConfigureAwait(false))
+                        using (var response = await client.GetAsync(url, cancellationToken).ConfigureAwait(false))
                         {
                             var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             return result;

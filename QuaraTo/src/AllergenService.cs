@@ -10,7 +10,7 @@ namespace QuaraTo
         public async Task<JObject> GetAllergensAsync(string filter = null)
         {
             // api/v1/allergy/list
-            var cancellationTokenSource = new System.Threading.CancellationToken();
+            var cancellationToken = new System.Threading.CancellationToken();
 
             using (var handler = new ModernHttpClient.NativeMessageHandler())
             {
@@ -22,7 +22,7 @@ namespace QuaraTo
                     {
                         var cookies = new System.Net.CookieContainer();
                         handler.CookieContainer = cookies;
-                        using (var response = await client.GetAsync(apiCall, cancellationTokenSource).ConfigureAwait(false))
+                        using (var response = await client.GetAsync(apiCall, cancellationToken).ConfigureAwait(false))
                         {
                             var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             return result;

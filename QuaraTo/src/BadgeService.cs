@@ -9,7 +9,7 @@ namespace QuaraTo
     {
         public async Task<JObject> GetAllBadgesAsync()
         {
-            var cancellationTokenSource = new System.Threading.CancellationToken();
+            var cancellationToken = new System.Threading.CancellationToken();
 
             using (var handler = new ModernHttpClient.NativeMessageHandler())
             {
@@ -19,7 +19,7 @@ namespace QuaraTo
 
                     try
                     {
-                        using (var response = await client.GetAsync(apiCall, cancellationTokenSource).ConfigureAwait(false))
+                        using (var response = await client.GetAsync(apiCall, cancellationToken).ConfigureAwait(false))
                         {
                             var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             return result;

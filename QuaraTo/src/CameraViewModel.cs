@@ -344,9 +344,9 @@ namespace QuaraTo
             // The codec is used only for its origin and is disposed before the full decode.
             using (var inputStream = new SKManagedStream(_selectedFile.GetStream(), true))
             {
-                using (var original = SKCodec.Create(inputStream))
+                using (var codec = SKCodec.Create(inputStream))
                 {
-                    orientation = original.EncodedOrigin;
+                    orientation = codec.EncodedOrigin;
                 }
             }
 

@@ -9,7 +9,7 @@ namespace QuaraTo
     public class CommonProfileBindings
     {
 
-        public static List<AllergenDetailViewModel> SetupBindingsForAllergiesToDisplayOnDarkBackground(List<string> allegensToApply, bool allowClickable = true)
+        public static List<AllergenDetailViewModel> SetupBindingsForAllergiesToDisplayOnDarkBackground(List<string> allergensToApply, bool allowClickable = true)
         {
 
             List<AllergenDetailViewModel> AEAllergens = new List<AllergenDetailViewModel>();
@@ -30,11 +30,11 @@ namespace QuaraTo
 
 
                     // A null or empty selection list shows every badge as unselected.
-                    if (allegensToApply != null && allegensToApply.Count > 0)
+                    if (allergensToApply != null && allergensToApply.Count > 0)
                     {
                         // Matching is by exact, case-sensitive name against the service's allergen
                         // names.
-                        if (allegensToApply.Find(a => a == item.name) != null)
+                        if (allergensToApply.Find(a => a == item.name) != null)
                         {
                             // On a dark background a selected badge is inverted to white with blue
                             // text and the blue icon, so it stands out from the unselected blue
@@ -62,7 +62,7 @@ namespace QuaraTo
 
         }
 
-        public static List<AllergenDetailViewModel> SetupBindingsForAllergiesToDisplayOnLightBackground(List<string> allegensToApply, bool allowClickable = true)
+        public static List<AllergenDetailViewModel> SetupBindingsForAllergiesToDisplayOnLightBackground(List<string> allergensToApply, bool allowClickable = true)
         {
 
             List<AllergenDetailViewModel> AEAllergens = new List<AllergenDetailViewModel>();
@@ -80,10 +80,10 @@ namespace QuaraTo
                 {
 
 
-                    if (allegensToApply != null && allegensToApply.Count > 0)
+                    if (allergensToApply != null && allergensToApply.Count > 0)
                     {
                         // Matching is by exact, case-sensitive name.
-                        if (allegensToApply.Find(a => a == item.name) != null)
+                        if (allergensToApply.Find(a => a == item.name) != null)
                         {
                             // On a light background the colors are the reverse of the dark
                             // version: selected badges are blue with the white icon, unselected

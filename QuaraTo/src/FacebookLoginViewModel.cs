@@ -67,14 +67,14 @@ namespace QuaraTo
         {
                var loginTask = Resolver.Resolve<IAccountService>().LoginWithAsync(oauthResponse.Provider, oauthResponse.AccessToken, oauthResponse.Secret, new CancellationToken(false));
 
-                var jsonObj = JOjbectToDtoConverter.ConvertToAccount(await loginTask);
-                 if (jsonObj.data != null)
+                var account = JOjbectToDtoConverter.ConvertToAccount(await loginTask);
+                 if (account.data != null)
                 {
-                    Settings.BearerAccessToken = jsonObj.data.access_token;
+                    Settings.BearerAccessToken = account.data.access_token;
                     Settings.SkipRegistration = true;
                     // need to set the local instance of settings too!
                     QuaraToApp.QuaraToAppSettings.DidJustLogIn = true;
-                    QuaraToApp.QuaraToAppSettings.BearerAccessToken = jsonObj.data.access_token;
+                    QuaraToApp.QuaraToAppSettings.BearerAccessToken = account.data.access_token;
                     QuaraToApp.QuaraToAppSettings.SkipRegistration = true;
                     await QuaraToApp.LoadUserProfileGlobal();
 
@@ -89,7 +89,7 @@ namespace QuaraTo
                 }
                 else
                 {
-                    var error = jsonObj.messages.Find(x => x.severity == "Error");
+                    var error = account.messages.Find(x => x.severity == "Error");
                     MessagingCenter.Unsubscribe<OAuthResponse>(this, "FacebookLoginCompleted");
                     MessagingCenter.Unsubscribe<OAuthResponse>(this, "FacebookLoginNotCompleted");
                     // An Error message with no text is taken to mean the social account has no

@@ -150,24 +150,24 @@ namespace QuaraTo
 
 
         async Task HandleAppleLoginAsync(string email, string idToken, string refreshToken, string accessToken, string userID, string name = "") {
-            IAccountService Svc = Resolver.Resolve<IAccountService>();
+            IAccountService accountService = Resolver.Resolve<IAccountService>();
 
-            AppleLoginModel newAppleRec = new AppleLoginModel();
-            newAppleRec.Username = userID;
-            newAppleRec.Token = new AppleToken { AccessToken = accessToken, Email = email, IDToken = idToken, RefreshToken = refreshToken };
+            AppleLoginModel appleLogin = new AppleLoginModel();
+            appleLogin.Username = userID;
+            appleLogin.Token = new AppleToken { AccessToken = accessToken, Email = email, IDToken = idToken, RefreshToken = refreshToken };
             // When no user id is given, the id token stands in as the username.
-            if (string.IsNullOrEmpty(newAppleRec.Username))
-                newAppleRec.Username = idToken;
+            if (string.IsNullOrEmpty(appleLogin.Username))
+                appleLogin.Username = idToken;
 
-            var jsonObj = JOjbectToDtoConverter.ConvertToAccount(await Svc.LoginWithAsync(newAppleRec, new CancellationToken(false)));
-            if (jsonObj.data != null)
+            var account = JOjbectToDtoConverter.ConvertToAccount(await accountService.LoginWithAsync(appleLogin, new CancellationToken(false)));
+            if (account.data != null)
             {
 
-                Settings.BearerAccessToken = jsonObj.data.access_token;
+                Settings.BearerAccessToken = account.data.access_token;
                 Settings.SkipRegistration = true;
                 // need to set the local instance of settings too!
                 QuaraToApp.QuaraToAppSettings.DidJustLogIn = true;
-                QuaraToApp.QuaraToAppSettings.BearerAccessToken = jsonObj.data.access_token;
+                QuaraToApp.QuaraToAppSettings.BearerAccessToken = account.data.access_token;
                 QuaraToApp.QuaraToAppSettings.SkipRegistration = true;
                 await QuaraToApp.LoadUserProfileGlobal();
 
@@ -180,7 +180,7 @@ namespace QuaraTo
             }
             else
             {
-                var error = jsonObj.messages.Find(x => x.severity == "Error");
+                var error = account.messages.Find(x => x.severity == "Error");
               
                 // An Error message with no text is taken to mean no account exists yet, so the
                 // user is sent to registration prefilled with the Apple data; any other failure

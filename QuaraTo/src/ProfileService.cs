@@ -92,12 +92,12 @@ namespace QuaraTo
 
                 // Serialized with default settings, so null members go out as explicit JSON nulls,
                 // unlike PostProfileAsync.
-                StringContent queryString = new StringContent(JsonConvert.SerializeObject(allergyUpdate), Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(JsonConvert.SerializeObject(allergyUpdate), Encoding.UTF8, "application/json");
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
                 try
                 {
-                    using (var response = await client.PostAsync(uri, queryString, cancellationToken).ConfigureAwait(false))
+                    using (var response = await client.PostAsync(uri, content, cancellationToken).ConfigureAwait(false))
                     {
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         return JObject.Parse(result);
@@ -128,12 +128,12 @@ namespace QuaraTo
                 // Null and default-valued members are left out, so fields like 0, false or null
                 // are not sent and the server keeps its stored values; indenting only changes
                 // whitespace.
-                StringContent queryString = new StringContent(JsonConvert.SerializeObject(profileBody, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, DefaultValueHandling = DefaultValueHandling.Ignore }), Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(JsonConvert.SerializeObject(profileBody, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, DefaultValueHandling = DefaultValueHandling.Ignore }), Encoding.UTF8, "application/json");
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
                 
                 try
                 {
-                    using (var response = await client.PostAsync(uri, queryString, cancellationToken).ConfigureAwait(false))
+                    using (var response = await client.PostAsync(uri, content, cancellationToken).ConfigureAwait(false))
                     {
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         return JObject.Parse(result);
@@ -165,15 +165,15 @@ namespace QuaraTo
                     return null;
                 }
 
-                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/addfavoriterestaurant";
-                var urix = $"{uri}?id={id}";
+                var url = QuaraToApp.ApiBaseUrl + "/api/v1/profile/addfavoriterestaurant";
+                var uri = $"{url}?id={id}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
                 try
                 {
                     // An empty body is posted; the id travels only in the query string.
-                    using (var response = await client.PostAsync(urix, new StringContent(""), cancellationToken).ConfigureAwait(false))
+                    using (var response = await client.PostAsync(uri, new StringContent(""), cancellationToken).ConfigureAwait(false))
                     {
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         return JObject.Parse(result);
@@ -204,14 +204,14 @@ namespace QuaraTo
                     return null;
                 }
 
-                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/removefavoriterestaurant";
-                var urix = $"{uri}?id={id}";
+                var url = QuaraToApp.ApiBaseUrl + "/api/v1/profile/removefavoriterestaurant";
+                var uri = $"{url}?id={id}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
                 try
                 {
-                    using (var response = await client.PostAsync(urix, new StringContent(""), cancellationToken).ConfigureAwait(false))
+                    using (var response = await client.PostAsync(uri, new StringContent(""), cancellationToken).ConfigureAwait(false))
                     {
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         return JObject.Parse(result);
@@ -242,14 +242,14 @@ namespace QuaraTo
                     return null;
                 }
 
-                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/follow";
-                var urix = $"{uri}?username={Uri.EscapeDataString(username)}";
+                var url = QuaraToApp.ApiBaseUrl + "/api/v1/profile/follow";
+                var uri = $"{url}?username={Uri.EscapeDataString(username)}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
                 try
                 {
-                    using (var response = await client.PostAsync(urix, new StringContent(""), cancellationToken).ConfigureAwait(false))
+                    using (var response = await client.PostAsync(uri, new StringContent(""), cancellationToken).ConfigureAwait(false))
                     {
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         return JObject.Parse(result);
@@ -280,14 +280,14 @@ namespace QuaraTo
                     return null;
                 }
 
-                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/unfollow";
-                var urix = $"{uri}?username={Uri.EscapeDataString(username)}";
+                var url = QuaraToApp.ApiBaseUrl + "/api/v1/profile/unfollow";
+                var uri = $"{url}?username={Uri.EscapeDataString(username)}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
                 try
                 {
-                    using (var response = await client.PostAsync(urix, new StringContent(""), cancellationToken).ConfigureAwait(false))
+                    using (var response = await client.PostAsync(uri, new StringContent(""), cancellationToken).ConfigureAwait(false))
                     {
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         return JObject.Parse(result);
@@ -322,8 +322,8 @@ namespace QuaraTo
                 {
                     query = $"?username={Uri.EscapeDataString(username)}";
                 }
-                var uri = QuaraToApp.ApiBaseUrl + $"/api/v1/profile/avatar";
-                var urix = $"{uri}{query}";
+                var url = QuaraToApp.ApiBaseUrl + "/api/v1/profile/avatar";
+                var uri = $"{url}{query}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
 
@@ -333,7 +333,7 @@ namespace QuaraTo
                     var cookieCollection = new CookieContainer();
                     handler.CookieContainer = cookieCollection;
 
-                    using (var response = await client.GetAsync(urix, cancellationToken).ConfigureAwait(false))
+                    using (var response = await client.GetAsync(uri, cancellationToken).ConfigureAwait(false))
                     {
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         return JObject.Parse(result);

@@ -29,14 +29,14 @@ namespace QuaraTo {
         {
             // ContinueWith runs once the service call ends; awaiting it means the lists below are
             // filled only afterwards.
-            await _allergenSvc.GetAllergensAsync("").ContinueWith(allergens =>
+            await _allergenSvc.GetAllergensAsync("").ContinueWith(task =>
             {
                 // Result is read only when the task neither faulted nor was cancelled, because
                 // reading it then would throw.
-                if (!allergens.IsFaulted && !allergens.IsCanceled && allergens != null && allergens.Result != null)
+                if (!task.IsFaulted && !task.IsCanceled && task != null && task.Result != null)
                 {
                 
-                    var jsonObject = allergens.Result as JObject;
+                    var jsonObject = task.Result as JObject;
                     // If the first message's severity starts with "error", in any case,
                     // deserialization is skipped.
                     if(jsonObject != null && jsonObject["messages"] != null && jsonObject["messages"].HasValues && jsonObject["messages"][0]["severity"] != null && ((string)jsonObject["messages"][0]["severity"]).ToLower().StartsWith("error") == true)
@@ -71,14 +71,14 @@ namespace QuaraTo {
 
             // Both lists are filled from the passed-in list without clearing them first, so a
             // second call adds duplicates.
-            foreach (AllergenModel d in allergensList)
+            foreach (AllergenModel allergen in allergensList)
             {
-                AllAllergens.Add(d);
+                AllAllergens.Add(allergen);
                 // Order 999999 keeps an allergen in AllAllergens but leaves it out of
                 // DisplayAllergens.
-                if (d.order != 999999)
+                if (allergen.order != 999999)
                 {
-                    DisplayAllergens.Add(d);
+                    DisplayAllergens.Add(allergen);
                 }
             }
         }

@@ -789,10 +789,10 @@ namespace QuaraTo
 					try
 					{
 					if(QuaraToApp.QuaraToBadgesAll == null) {
-						JObject x = await QuaraToApp.BadgeService.GetAllBadgesAsync();
+						JObject badgesJson = await QuaraToApp.BadgeService.GetAllBadgesAsync();
 						// A null response leaves QuaraToBadgesAll null, so the next call fetches
 						// the badges again.
-						if(x != null) QuaraToApp.QuaraToBadgesAll = JOjbectToDtoConverter.ConvertToBadgesData(x);
+						if(badgesJson != null) QuaraToApp.QuaraToBadgesAll = JOjbectToDtoConverter.ConvertToBadgesData(badgesJson);
 					}
 					}
 					catch (Exception e)

@@ -656,8 +656,8 @@ namespace QuaraTo
                 if (SelectedAllergens != null && SelectedAllergens.Count == 0)
                 {
                     // The profile is fetched even when the search allergens end up being used.
-                    var allergensResult = await Resolver.Resolve<IProfileService>().GetProfileAsync(QuaraToApp.QuaraToAppSettings.BearerAccessToken, "", new CancellationToken(false));
-                    var Profile = DtoToModelConverter.ConvertToUserProfileViewModel(JOjbectToDtoConverter.ConvertToProfile(allergensResult));
+                    var profileJson = await Resolver.Resolve<IProfileService>().GetProfileAsync(QuaraToApp.QuaraToAppSettings.BearerAccessToken, "", new CancellationToken(false));
+                    var profile = DtoToModelConverter.ConvertToUserProfileViewModel(JOjbectToDtoConverter.ConvertToProfile(profileJson));
                    
                     if (IsProfileFlow() == true)
                     {
@@ -669,7 +669,7 @@ namespace QuaraTo
                         }
                         else
                         {
-                            SetupProfileAllergens(Profile);
+                            SetupProfileAllergens(profile);
                         }
                     }
                     else
@@ -680,7 +680,7 @@ namespace QuaraTo
                         }
                         else
                         {
-                            SetupProfileAllergens(Profile);
+                            SetupProfileAllergens(profile);
                         }
                     }
                  }

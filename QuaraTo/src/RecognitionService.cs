@@ -66,12 +66,12 @@ namespace QuaraTo
 
                 // Builds a body like {"Item":"<url>"}; the property name Item is what goes on the
                 // wire, so renaming the anonymous member changes the payload.
-                StringContent queryString = new StringContent(JToken.FromObject(new { Item = urlThatWasSharedByUser }).ToString(), Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(JToken.FromObject(new { Item = urlThatWasSharedByUser }).ToString(), Encoding.UTF8, "application/json");
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
                 try
                 {
-                    using (var response = await client.PostAsync(uri, queryString, cancellationToken).ConfigureAwait(false))
+                    using (var response = await client.PostAsync(uri, content, cancellationToken).ConfigureAwait(false))
                     {
                         var result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                         return JObject.Parse(result);

@@ -81,9 +81,9 @@ namespace QuaraTo
 			// system browser instead of inside the ad view.
 			adview.Navigating += (sender, e) =>
 			{
-				string check1 = e.Url.ToString();
-				string check2 = adsource.Text;
-				if (check1 != null && check2 != null && !e.Url.ToString().ToLower().Equals(adsource.Text.ToLower()) && e.Url.StartsWith("http"))
+				string urlString = e.Url.ToString();
+				string adsourceString = adsource.Text;
+				if (urlString != null && adsourceString != null && !e.Url.ToString().ToLower().Equals(adsource.Text.ToLower()) && e.Url.StartsWith("http"))
 				{
 					try
 					{

@@ -173,12 +173,12 @@ namespace QuaraTo
         {
             try
             {
-                var r = Restaurant;
-                var url = string.Format(ConstValues.SERVER_BASE_URL_RESTAURANTDETAIL, QuaraToApp.UrlSubDomain) + "/" + r.Id;
+                var restaurant = Restaurant;
+                var url = string.Format(ConstValues.SERVER_BASE_URL_RESTAURANTDETAIL, QuaraToApp.UrlSubDomain) + "/" + restaurant.Id;
                 var tcs = new TaskCompletionSource<bool>();
 
-                GoogleAnalytics.Current.Tracker.SendEvent("Detail Page", "Share Click", r.Description);
-                await Resolver.Resolve<IShare>().ShareAsync(url, r.RestaurantImage, r.Description, r.AddressLine1, string.Format("{0}, {1} {2}", r.AddressCity, r.AddressState, r.AddressPostalCode), string.Format("{0:F1} ({1} Ratings)", r.OverallRating, r.ReviewCount), tcs);
+                GoogleAnalytics.Current.Tracker.SendEvent("Detail Page", "Share Click", restaurant.Description);
+                await Resolver.Resolve<IShare>().ShareAsync(url, restaurant.RestaurantImage, restaurant.Description, restaurant.AddressLine1, string.Format("{0}, {1} {2}", restaurant.AddressCity, restaurant.AddressState, restaurant.AddressPostalCode), string.Format("{0:F1} ({1} Ratings)", restaurant.OverallRating, restaurant.ReviewCount), tcs);
 
                 if (await tcs.Task && !string.IsNullOrEmpty(QuaraToApp.QuaraToAppSettings.BearerAccessToken))
                 {

@@ -9,23 +9,23 @@ namespace QuaraTo
 {
     /// <summary>
     /// Fills the attached StackLayout with one restaurant's helpful links when its binding context
-    /// arrives, laid out according to Cray.
+    /// arrives, laid out according to LayoutMode.
     /// </summary>
     public class RestaurantLinksBehavior : Behavior<StackLayout>
     {
         /// <summary>
-        /// Cray picks the layout: "Listing" gives compact label rows, and any other value,
+        /// LayoutMode picks the layout: "Listing" gives compact label rows, and any other value,
         /// including null, gives tappable entries with dividers.
         /// </summary>
-        public static BindableProperty CrayProperty =
-            BindableProperty.Create((RestaurantLinksBehavior ctrl) => ctrl.Cray, (string) null, BindingMode.OneWay,
+        public static BindableProperty LayoutModeProperty =
+            BindableProperty.Create((RestaurantLinksBehavior ctrl) => ctrl.LayoutMode, (string) null, BindingMode.OneWay,
                 null, null, null, null, null);
 
-        public string Cray
+        public string LayoutMode
         {
-            get { return (string) GetValue(CrayProperty); }
+            get { return (string) GetValue(LayoutModeProperty); }
 
-            set { SetValue(CrayProperty, value); }
+            set { SetValue(LayoutModeProperty, value); }
         }
 
         protected override void OnAttachedTo(StackLayout bindable)
@@ -49,11 +49,11 @@ namespace QuaraTo
                 {
                     // The comparison is exact and case-sensitive, so only "Listing" selects the
                     // compact rows.
-                    if (Cray == "Listing")
+                    if (LayoutMode == "Listing")
                     {
-                        var stact1Listing = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Fill, Spacing = 15 };
-                        var stact2Listing = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Fill, Spacing = 15 };
-                        var stact3Listing = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Fill, Spacing = 15 };
+                        var row1Listing = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Fill, Spacing = 15 };
+                        var row2Listing = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Fill, Spacing = 15 };
+                        var row3Listing = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Fill, Spacing = 15 };
                         // The counter starts at 1 for the first link, so links 1-3 go to row one,
                         // 4-6 to row two and 7-9 to row three. From the tenth link on, no branch
                         // matches and the link is not shown.
@@ -69,31 +69,31 @@ namespace QuaraTo
 
                             if (counterListing > 0 && counterListing <= 3)
                             {
-                                stact1Listing.Children.Add(result);
+                                row1Listing.Children.Add(result);
                             }
                             else if (counterListing > 3 && counterListing <= 6)
                             {
-                                stact2Listing.Children.Add(result);
+                                row2Listing.Children.Add(result);
                             }
                             else if (counterListing > 6 && counterListing <= 9)
                             {
-                                stact3Listing.Children.Add(result);
+                                row3Listing.Children.Add(result);
                             }
                         }
 
                         // Only rows that received labels are added. For example, 4 links give two
                         // rows, holding 3 labels and 1 label.
-                        if (stact1Listing.Children.Count > 0)
+                        if (row1Listing.Children.Count > 0)
                         {
-                            stacklayout.Children.Add(stact1Listing);
+                            stacklayout.Children.Add(row1Listing);
                         }
-                        if (stact2Listing.Children.Count > 0)
+                        if (row2Listing.Children.Count > 0)
                         {
-                            stacklayout.Children.Add(stact2Listing);
+                            stacklayout.Children.Add(row2Listing);
                         }
-                        if (stact3Listing.Children.Count > 0)
+                        if (row3Listing.Children.Count > 0)
                         {
-                            stacklayout.Children.Add(stact3Listing);
+                            stacklayout.Children.Add(row3Listing);
                         }
                     }
                     else

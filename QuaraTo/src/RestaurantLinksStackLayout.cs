@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace QuaraTo
 {
     /// <summary>
-    /// Builds link views from ItemsSource. When Cray is "Listing", it makes up to three columns of
+    /// Builds link views from ItemsSource. When LayoutMode is "Listing", it makes up to three columns of
     /// three links each. Otherwise it makes one label per link, with a divider between them.
     /// </summary>
     public class RestaurantLinksStackLayout : StackLayout
@@ -14,8 +14,8 @@ namespace QuaraTo
         private RestaurantViewModel vm;
         #region Members
 
-        public static BindableProperty CrayProperty = BindableProperty.Create<RestaurantLinksStackLayout, string>(
-            ctrl => ctrl.Cray, default(string));
+        public static BindableProperty LayoutModeProperty = BindableProperty.Create<RestaurantLinksStackLayout, string>(
+            ctrl => ctrl.LayoutMode, default(string));
 
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create<RestaurantLinksStackLayout, IList>(
           view => view.ItemsSource, null, BindingMode.OneWay, null,
@@ -23,10 +23,10 @@ namespace QuaraTo
           (bindableObject, oldValue, newValue) => ((RestaurantLinksStackLayout)(object)bindableObject).ItemsSourceChanging()
       );
 
-        public string Cray
+        public string LayoutMode
         {
-            get { return (string)GetValue(CrayProperty); }
-            set { SetValue(CrayProperty, value); }
+            get { return (string)GetValue(LayoutModeProperty); }
+            set { SetValue(LayoutModeProperty, value); }
         }
 
         public IList ItemsSource
@@ -88,7 +88,7 @@ namespace QuaraTo
             try
             {
                 // Any other value, including null, gives the divided list.
-                if (Cray == "Listing")
+                if (LayoutMode == "Listing")
                 {
                     StackLayout column1 = new StackLayout
                     {

@@ -24,19 +24,18 @@ namespace QuaraTo
             listview.SeparatorVisibility = SeparatorVisibility.None;
             listview.ItemAppearing += (sender, e) =>
             {
-                var items = e.Item as RestaurantViewModel;
-                var model = items.ParentListingViewModel as RestaurantListingViewModel2;
-               var restList = model.Restaurants;
+                var restaurant = e.Item as RestaurantViewModel;
+               var restList = restaurant.ParentListingViewModel.Restaurants;
                 try
                 {
-                    var index = restList.IndexOf(items);
+                    var index = restList.IndexOf(restaurant);
 
                     // After a sort change, the list scrolls back to the top and the paging state
                     // is reset, so the next load starts again from the first page.
-                    if (items.ParentListingViewModel.SortTypeChanged == true)
+                    if (restaurant.ParentListingViewModel.SortTypeChanged)
                     {
                         listview.ScrollTo(restList[0], ScrollToPosition.Start, false);
-                        items.ParentListingViewModel.SortTypeChanged = false;
+                        restaurant.ParentListingViewModel.SortTypeChanged = false;
                         DontCallAgainUntilIndexIsGreaterThan = 0;
                         this.skip = 0;
                     }
@@ -59,7 +58,7 @@ namespace QuaraTo
                     if (restList.Count - 5 < index && DontCallAgainUntilIndexIsGreaterThan < restList.Count)
                     {
                         
-                        GetMoreData(items.ParentListingViewModel as RestaurantListingViewModel2);
+                        GetMoreData(restaurant.ParentListingViewModel);
                         DontCallAgainUntilIndexIsGreaterThan = restList.Count + 1;
 
                     }

@@ -67,7 +67,7 @@ namespace QuaraTo
                 ChainRatingStar5Image.SetBinding(Image.SourceProperty, "ChainRatingStar5");
                 ChainRatingTextLabel.TextColor = viewModel.RestaurantTextColor;
                 AllergensLayout.IsVisible = viewModel.IsAllergenListVisible;
-                AllergensLayout.Cray = "Listing";
+                AllergensLayout.LayoutMode = "Listing";
                 StackLayoutBigButtons1.BackgroundColor = viewModel.RestaurantBorderColor;
                 StackLayoutBigButtons2.BackgroundColor = viewModel.RestaurantBackgroundColor;
                 StackLayoutOpenTable.IsVisible = viewModel.IsOpenTableVisible;

@@ -56,17 +56,14 @@ public class RestaurantListingForProfileBehavior : StackLayout
         this.Children.Clear();
         if (ItemsSource != null && ItemsSource.Count > 0)
         {
-            int z = 0;
             // Every item must be a RestaurantViewModel, or the cast throws.
-            foreach (RestaurantViewModel x in ItemsSource)
+            foreach (RestaurantViewModel restaurant in ItemsSource)
             {
-                z++;
-
                 // DownsampleHeight matches the 65-unit display height, so images are decoded at
                 // row size. They stay cached for one hour.
                 var img = new CachedImage()
                 {
-                    Source = x.RestaurantImage,
+                    Source = restaurant.RestaurantImage,
                     WidthRequest = 65,
                     HeightRequest = 65,
                     Aspect = Aspect.AspectFit,
@@ -77,40 +74,40 @@ public class RestaurantListingForProfileBehavior : StackLayout
 
                 var LblRestaurantName = new Label
                 {
-                    Text = x.Description,
+                    Text = restaurant.Description,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.White,
                     FontSize = 14,
                 };
                 var LblAddress1 = new Label
 				{
-					Text =  x.AddressLine1, 
+					Text =  restaurant.AddressLine1, 
                     TextColor = Color.White,
                     FontSize = 10,
 				};
 				var LblAddressCity = new Label
 				{
-					Text = x.AddressCity, 
+					Text = restaurant.AddressCity, 
                     TextColor = Color.White,
                     FontSize = 10,
 				};
 				var LblAddressState = new Label
 				{
-					Text = x.AddressState, 
+					Text = restaurant.AddressState, 
                     TextColor = Color.White,
                     FontSize = 10,
 				};
 
                 var LblDistance = new Label
                 {
-                    Text = x.DistanceToDisplay,
+                    Text = restaurant.DistanceToDisplay,
                     FontAttributes = FontAttributes.Bold,
                     TextColor = Color.White,
                     FontSize = 10,
                 };
                 var LblPhone = new Label
                 {
-                    Text = string.Format("{0:(###) ###-####}", x.PhoneToDisplay),
+                    Text = string.Format("{0:(###) ###-####}", restaurant.PhoneToDisplay),
                     TextColor = Color.White,
                     FontSize = 10,
                 };
@@ -173,7 +170,7 @@ public class RestaurantListingForProfileBehavior : StackLayout
                 tapGestureRecognizer.Command = vm.SelectedRestaurantCommand;
                 // The tapped row's own view model goes to the command, so it knows which
                 // restaurant to open.
-                tapGestureRecognizer.CommandParameter = x;
+                tapGestureRecognizer.CommandParameter = restaurant;
                 itemStack.GestureRecognizers.Add(tapGestureRecognizer);
 
                 this.Children.Add(itemStack);

@@ -159,7 +159,7 @@ namespace QuaraTo
         private bool _isFavoriteVisible;
         private bool _isWebsiteVisible;
         private bool _isGiftCardVisible;
-        private bool _isGlutenFreeMenuVisble;
+        private bool _isGlutenFreeMenuVisible;
         private bool _isNutritionInfoUrlVisible;
         private bool _isKidsMenuUrlVisible;
         private bool _isRecipesUrlVisible;
@@ -309,11 +309,11 @@ namespace QuaraTo
         {
             get
             {
-                return _isGlutenFreeMenuVisble;
+                return _isGlutenFreeMenuVisible;
             }
             set
             {
-                SetProperty(ref _isGlutenFreeMenuVisble, value);
+                SetProperty(ref _isGlutenFreeMenuVisible, value);
             }
         }
 

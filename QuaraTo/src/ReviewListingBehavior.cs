@@ -103,7 +103,7 @@ namespace QuaraTo
                                 Children = { borderRow }
                             };
 
-                            var ReviewGrid = new StackLayout
+                            var ratedForRow = new StackLayout
                             {
                                 Orientation = StackOrientation.Vertical,
                                 Spacing = 2,
@@ -225,7 +225,7 @@ namespace QuaraTo
                                 Padding = 8,
                                 Spacing = 10,
                                 IsVisible = review.IsCommentAvailable,
-                                Children = { reviewerRow, ReviewGrid, timeDateRow, options, horizontalLine }
+                                Children = { reviewerRow, ratedForRow, timeDateRow, options, horizontalLine }
                             };
                             stackLayout.Children.Add(reviewRow);
                         }

@@ -96,7 +96,7 @@ namespace QuaraTo
 
                 var mealTypeUserStack = new StackLayout() { Orientation = StackOrientation.Vertical, Spacing = 2 };
 
-                    var isRatedFoodAllergyOkay = new Label
+                    var ratedForLabel = new Label
                     {
                         Text = "Rated For: ",
                         TextColor = Color.FromHex("003663"),
@@ -110,7 +110,7 @@ namespace QuaraTo
                         FontAttributes = FontAttributes.Bold
                     };
 
-                mealTypeUserStack.Children.Add(isRatedFoodAllergyOkay);
+                mealTypeUserStack.Children.Add(ratedForLabel);
                 mealTypeUserStack.Children.Add(mealType);
 
                     var comment = new StackLayout();
@@ -173,7 +173,7 @@ namespace QuaraTo
                     comment.Children.Add(reviewCommentTxt);
 
 
-                    var review = new StackLayout
+                    var options = new StackLayout
                     {
                         Orientation = StackOrientation.Horizontal,
                         Spacing = 10,
@@ -263,12 +263,12 @@ namespace QuaraTo
                         reportCommentTapGestureRecognizer.CommandParameter = reviewFlaggedTxt;
                         reportFrame.GestureRecognizers.Add(reportCommentTapGestureRecognizer);
 
-                        review.Children.Add(helpfulFrame);
-                        review.Children.Add(reportFrame);
+                        options.Children.Add(helpfulFrame);
+                        options.Children.Add(reportFrame);
 
                     }
                     // A light bar closes each card and separates it from the next.
-                    var listLabel = new BoxView
+                    var horizontalLine = new BoxView
                     {
                         BackgroundColor = Color.FromHex("#DCEDF8"),
                         HeightRequest = 2
@@ -277,16 +277,16 @@ namespace QuaraTo
 
                     // A card whose IsCommentAvailable is false is still built in full, only
                     // hidden.
-                    var col1 = new StackLayout
+                    var card = new StackLayout
                     {
                         Orientation = StackOrientation.Vertical,
                         Spacing = 10,
                         Padding = 8,
                         IsVisible = reviewItem.IsCommentAvailable,
-                        Children = { mainUserStack, mealTypeUserStack, comment, review, listLabel }
+                        Children = { mainUserStack, mealTypeUserStack, comment, options, horizontalLine }
                     };
 
-                    Children.Add(col1);
+                    Children.Add(card);
 
                 }
 

@@ -21,33 +21,33 @@ namespace QuaraTo
 
                 // Any context that is not a List<RewardsAggregateViewModel> leaves the container
                 // empty, since the old rows were already cleared above.
-                var vm = ((StackLayout)sender).BindingContext as List<RewardsAggregateViewModel>;
+                var rewards = slControl.BindingContext as List<RewardsAggregateViewModel>;
 
-                if (vm != null)
+                if (rewards != null)
                 {
                     // Definitions are fetched again on every context change, and a new
                     // CancellationToken can never be cancelled.
-                    var s = await Resolver.Resolve<IRecognitionService>().GetRewardsAsync(new CancellationToken());
-                    var RewardsData = JOjbectToDtoConverter.ConvertToRewardsData(s);
+                    var rewardsJson = await Resolver.Resolve<IRecognitionService>().GetRewardsAsync(new CancellationToken());
+                    var rewardDefinitions = JOjbectToDtoConverter.ConvertToRewardsData(rewardsJson);
                     // A context set again while the definitions were fetched builds the rows itself.
-                    if (slControl.BindingContext != vm)
+                    if (slControl.BindingContext != rewards)
                     {
                         return;
                     }
 
-                    foreach (var item in vm)
+                    foreach (var item in rewards)
                     {
                         // The description comes from the first definition whose name equals
                         // item.Name; with no such definition, or none fetched, the name itself is shown.
-                        var lb = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = Color.White, Text = $"{RewardsData?.data?.Find(x => x.name == item.Name)?.description ?? item.Name} ({item.Count})", HorizontalOptions = LayoutOptions.Start, FontAttributes = FontAttributes.Bold };
+                        var nameLabel = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = Color.White, Text = $"{rewardDefinitions?.data?.Find(x => x.name == item.Name)?.description ?? item.Name} ({item.Count})", HorizontalOptions = LayoutOptions.Start, FontAttributes = FontAttributes.Bold };
                         // EndAndExpand pushes the points to the row's right edge.
-                        var lb2 = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = Color.White, Text = $"{item.Points}", HorizontalOptions = LayoutOptions.EndAndExpand };
+                        var pointsLabel = new Label { FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)), TextColor = Color.White, Text = $"{item.Points}", HorizontalOptions = LayoutOptions.EndAndExpand };
 
-                        var sl = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand };
-                        sl.Children.Add(lb);
-                        sl.Children.Add(lb2);
+                        var row = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand };
+                        row.Children.Add(nameLabel);
+                        row.Children.Add(pointsLabel);
 
-                        slControl.Children.Add(sl);
+                        slControl.Children.Add(row);
                     }
                 }
             };

@@ -192,10 +192,10 @@ namespace QuaraTo
 			{
 				var g = new Geocoder();
 
-				// TaskOne never throws out to here: it returns a default Position (0,0) when
+				// GeocodeSearchLocationAsync never throws out to here: it returns a default Position (0,0) when
 				// geocoding fails or finds nothing, and that position is still passed on to the
 				// results page.
-				var positions = await Task.WhenAll(TaskOne());
+				var positions = await Task.WhenAll(GeocodeSearchLocationAsync());
 				var goToNextPage = await DisplaySearchResultsPageAsync(positions.FirstOrDefault());
 				ProcessSearchResultAction(goToNextPage, positions.FirstOrDefault());
 			}
@@ -259,7 +259,7 @@ namespace QuaraTo
 		/// Tries the platform geocoder first and falls back to the restaurant service lookup only
 		/// when the geocoder returns no positions.
 		/// </summary>
-		async Task<Position> TaskOne()
+		async Task<Position> GeocodeSearchLocationAsync()
 		{
 			try
 			{

@@ -354,12 +354,12 @@ namespace QuaraTo.Services
                         {
                             JObject json = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
 
-                            double latitute = 0;
+                            double latitude = 0;
                             double longitude = 0;
 
                             //If no results
                             if (json["results"] == null || !json["results"].HasValues)
-                                return new GoogleLocation { latitude = latitute, longitude = longitude };
+                                return new GoogleLocation { latitude = latitude, longitude = longitude };
 
                             //Check for types filter if only country is match its inaccurate
                             //We want something as precise as possible therefore we cannot survive with
@@ -370,17 +370,17 @@ namespace QuaraTo.Services
                             //country hasn't support so we must relay on asking minimum 5 character when searching
                             // so Alaska or USA can't pass 
                             if (types == null || !types.HasValues)
-                                return new GoogleLocation { latitude = latitute, longitude = longitude };
+                                return new GoogleLocation { latitude = latitude, longitude = longitude };
 
                             // Only the first result and its first type are checked. A first type
                             // of "country", in any letter case, gives 0,0.
                             if (!((string)types[0]).ToLower().Equals("country"))
                             {
-                                latitute = (double)json["results"][0]["geometry"]["location"]["lat"];
+                                latitude = (double)json["results"][0]["geometry"]["location"]["lat"];
                                 longitude = (double)json["results"][0]["geometry"]["location"]["lng"];
                             }
 
-                            return new GoogleLocation { latitude = latitute, longitude = longitude };
+                            return new GoogleLocation { latitude = latitude, longitude = longitude };
                         }
 
                     }
