@@ -29,7 +29,7 @@ namespace QuaraTo
 
                     // The ad's own source URL, compared case-insensitively, loads in the web view.
                     // Any other http or https link opens in the browser.
-                    if (!e.Url.ToString().ToLower().Equals(adsource.Text.ToLower()) && e.Url.StartsWith("http"))
+                    if (!e.Url.ToLower().Equals(adsource.Text.ToLower()) && e.Url.StartsWith("http"))
                     {
                         try
                         {

@@ -48,7 +48,7 @@ namespace QuaraTo
 
                     // As on MorePage, the ad's source URL stays in the web view and other http
                     // links open in the browser.
-                    if (!e.Url.ToString().ToLower().Equals(adsource.Text.ToLower()) && e.Url.StartsWith("http"))
+                    if (!e.Url.ToLower().Equals(adsource.Text.ToLower()) && e.Url.StartsWith("http"))
                     {
 
                         try

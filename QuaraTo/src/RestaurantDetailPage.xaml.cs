@@ -83,7 +83,7 @@ namespace QuaraTo
 			{
 				string urlString = e.Url.ToString();
 				string adsourceString = adsource.Text;
-				if (urlString != null && adsourceString != null && !e.Url.ToString().ToLower().Equals(adsource.Text.ToLower()) && e.Url.StartsWith("http"))
+				if (urlString != null && adsourceString != null && !e.Url.ToLower().Equals(adsource.Text.ToLower()) && e.Url.StartsWith("http"))
 				{
 					try
 					{

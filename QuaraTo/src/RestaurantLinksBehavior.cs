@@ -18,8 +18,7 @@ namespace QuaraTo
         /// including null, gives tappable entries with dividers.
         /// </summary>
         public static BindableProperty LayoutModeProperty =
-            BindableProperty.Create((RestaurantLinksBehavior ctrl) => ctrl.LayoutMode, (string) null, BindingMode.OneWay,
-                null, null, null, null, null);
+            BindableProperty.Create((RestaurantLinksBehavior ctrl) => ctrl.LayoutMode, null);
 
         public string LayoutMode
         {
@@ -37,7 +36,7 @@ namespace QuaraTo
                 try
                 { 
                 var stacklayout = (StackLayout)sender;
-                var vm = ((StackLayout)sender).BindingContext as RestaurantViewModel;
+                var vm = stacklayout.BindingContext as RestaurantViewModel;
                     // A recycled or rebound layout that already has children is left as it is, so
                     // links are never added twice.
                     if (stacklayout.Children.Count > 0)

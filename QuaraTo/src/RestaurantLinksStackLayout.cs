@@ -19,8 +19,8 @@ namespace QuaraTo
 
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create<RestaurantLinksStackLayout, IList>(
           view => view.ItemsSource, null, BindingMode.OneWay, null,
-          (bindableObject, oldValue, newValue) => ((RestaurantLinksStackLayout)(object)bindableObject).ItemsSourceChanged(),
-          (bindableObject, oldValue, newValue) => ((RestaurantLinksStackLayout)(object)bindableObject).ItemsSourceChanging()
+          (bindableObject, oldValue, newValue) => ((RestaurantLinksStackLayout)bindableObject).ItemsSourceChanged(),
+          (bindableObject, oldValue, newValue) => ((RestaurantLinksStackLayout)bindableObject).ItemsSourceChanging()
       );
 
         public string LayoutMode

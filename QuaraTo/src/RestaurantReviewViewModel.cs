@@ -237,7 +237,7 @@ namespace QuaraTo
         /// </summary>
         static INavigation SectionNavigation()
         {
-            var section = Device.RuntimePlatform == Device.Android ? (Page)QuaraToApp.mainPageAndroid?.Detail : QuaraToApp.exTabbedPage?.CurrentPage;
+            var section = Device.RuntimePlatform == Device.Android ? QuaraToApp.mainPageAndroid?.Detail : QuaraToApp.exTabbedPage?.CurrentPage;
             return section?.Navigation;
         }
 

@@ -25,7 +25,7 @@ namespace QuaraTo
                 try
                 {
                     var stackLayout = (StackLayout)sender;
-                    var restaurantVM = ((StackLayout)sender).BindingContext as RestaurantViewModel;
+                    var restaurantVM = stackLayout.BindingContext as RestaurantViewModel;
 
                     // this happens when there are no reviews for a restaurant, we clear the children if any from previously shown items
                     if (stackLayout.Children.Count > 0)

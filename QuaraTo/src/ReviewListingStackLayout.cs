@@ -17,8 +17,8 @@ namespace QuaraTo
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create<ReviewListingStackLayout, IList>(
            view => view.ItemsSource, null, BindingMode.OneWay, null,
-           (bindableObject, oldValue, newValue) => ((ReviewListingStackLayout)(object)bindableObject).ItemsSourceChanged(),
-           (bindableObject, oldValue, newValue) => ((ReviewListingStackLayout)(object)bindableObject).ItemsSourceChanging()
+           (bindableObject, oldValue, newValue) => ((ReviewListingStackLayout)bindableObject).ItemsSourceChanged(),
+           (bindableObject, oldValue, newValue) => ((ReviewListingStackLayout)bindableObject).ItemsSourceChanging()
        );
 
         public IList ItemsSource

@@ -20,7 +20,7 @@ namespace QuaraTo
                 }
 
                 // Only a List of RewardsViewModel is shown. Any other context type yields no rows.
-                var tierRows = (sender as StackLayout).BindingContext as List<RewardsViewModel>;
+                var tierRows = stackLayout.BindingContext as List<RewardsViewModel>;
                 if (tierRows != null)
                 {
                     foreach (RewardsViewModel tier in tierRows)

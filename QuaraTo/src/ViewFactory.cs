@@ -68,9 +68,8 @@ namespace QuaraTo
                 initialiser(viewModel, page);
             }
 
-            if (page is BindableObject)
+            if (page is BindableObject bo)
             {
-                var bo = page as BindableObject;
                 bo.BindingContext = null;
                 bo.BindingContext = viewModel;
             }

@@ -272,7 +272,7 @@ namespace QuaraTo.Services
 
                         client.DefaultRequestHeaders.ExpectContinue = false; // needed for Cloudflare
                         client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                        var httpContent = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
+                        var httpContent = new StringContent(json, Encoding.UTF8, "application/json");
 
                         // The headers go on a client made for this call only, so the token is
                         // attached to no other request.
