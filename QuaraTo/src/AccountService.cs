@@ -23,8 +23,7 @@ namespace QuaraTo
                     {
                         using (var response = await client.PostAsync(apiCall, content, cancellationToken).ConfigureAwait(false))
                         {
-                            var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                            return result;
+                            return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                         }
                     }
                     catch (OperationCanceledException ocEx)
@@ -48,8 +47,7 @@ namespace QuaraTo
 
             using (var handler = new ModernHttpClient.NativeMessageHandler())
             {
-                var cookies = new CookieContainer();
-                handler.CookieContainer = cookies;
+                handler.CookieContainer = new CookieContainer();
 
                 using (var client = new HttpClient(handler))
                 {
@@ -59,8 +57,7 @@ namespace QuaraTo
                     {
                         using (var response = await client.GetAsync(url, cancellationToken).ConfigureAwait(false))
                         {
-                            var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                            return result;
+                            return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                         }
                     }
                     catch (OperationCanceledException ocEx)
@@ -85,8 +82,7 @@ namespace QuaraTo
 
             using (var handler = new ModernHttpClient.NativeMessageHandler())
             {
-                var cookies = new CookieContainer();
-                handler.CookieContainer = cookies;
+                handler.CookieContainer = new CookieContainer();
 
                 using (var client = new HttpClient(handler))
                 {
@@ -95,8 +91,7 @@ namespace QuaraTo
                     {
                         using (var response = await client.GetAsync(url, cancellationToken).ConfigureAwait(false))
                         {
-                            var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                            return result;
+                            return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                         }
                     }
                     catch (OperationCanceledException ocEx)
@@ -134,18 +129,16 @@ namespace QuaraTo
                     try
                     {
                         var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/register";
-                        var uri = string.Format("{0}", apiCall);
                         var obj = Newtonsoft.Json.Linq.JToken.FromObject(newProfile);
 
                         client.DefaultRequestHeaders.ExpectContinue = false;
                         client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                         var content = new StringContent(obj.ToString(), System.Text.Encoding.UTF8, "application/json");
-                        using (var response = await client.PutAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        using (var response = await client.PutAsync(apiCall, content, cancellationToken).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                             {
-                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                                return result;
+                                return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             }
                         }
                     }
@@ -175,19 +168,17 @@ namespace QuaraTo
                     try
                     {
                         var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/register";
-                        var uri = string.Format("{0}", apiCall);
 
                         var payload = Newtonsoft.Json.Linq.JToken.FromObject(new { username, password, lastName, firstName, emailAddress });
 
                         client.DefaultRequestHeaders.ExpectContinue = false;
                         client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                         var content = new StringContent(payload.ToString(), System.Text.Encoding.UTF8, "application/json");
-                        using (var response = await client.PutAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        using (var response = await client.PutAsync(apiCall, content, cancellationToken).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                             {
-                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                                return result;
+                                return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             }
                         }
                     }
@@ -216,17 +207,15 @@ namespace QuaraTo
                     try
                     {
                         var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/registerWith";
-                        var uri = string.Format("{0}", apiCall);
 
                         var payload = Newtonsoft.Json.Linq.JToken.FromObject(new { provider, token, secret, username, lastName, firstName, emailAddress });
 
                         var content = new StringContent(payload.ToString(), System.Text.Encoding.UTF8, "application/json");
-                        using (var response = await client.PutAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        using (var response = await client.PutAsync(apiCall, content, cancellationToken).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                             {
-                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                                return result;
+                                return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             }
                         }
                     }
@@ -255,15 +244,13 @@ namespace QuaraTo
                     try
                     {
                         var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/changepassword";
-                        var uri = string.Format("{0}", apiCall);
                         var content = new StringContent(Newtonsoft.Json.Linq.JToken.FromObject(new { oldpassword, newpassword }).ToString(), System.Text.Encoding.UTF8, "application/json");
                         client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", bearer_access_token);
-                        using (var response = await client.PostAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        using (var response = await client.PostAsync(apiCall, content, cancellationToken).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                             {
-                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                                return result;
+                                return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             }
                         }
                     }
@@ -288,23 +275,20 @@ namespace QuaraTo
             using (var handler = new ModernHttpClient.NativeMessageHandler())
             {
                 handler.UseProxy = QuaraToApp.UseProxy;
-                var cookies = new CookieContainer();
-                handler.CookieContainer = cookies;
+                handler.CookieContainer = new CookieContainer();
                 using (var client = new HttpClient(handler))
                 {
                     try
                     {
                         var apiCall = QuaraToApp.ApiBaseUrl + "/api/v1/account/recover";
-                        var uri = string.Format("{0}", apiCall);
 
                         var obj = Newtonsoft.Json.Linq.JToken.FromObject(new { emailAddress });
                         var content = new StringContent(obj.ToString(), System.Text.Encoding.UTF8, "application/json");
-                        using (var response = await client.PostAsync(uri, content, cancellationToken).ConfigureAwait(false))
+                        using (var response = await client.PostAsync(apiCall, content, cancellationToken).ConfigureAwait(false))
                         {
                             if (response.IsSuccessStatusCode)
                             {
-                                var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                                return result;
+                                return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             }
                         }
                     }

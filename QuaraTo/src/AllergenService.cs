@@ -20,12 +20,10 @@ namespace QuaraTo
 
                     try
                     {
-                        var cookies = new System.Net.CookieContainer();
-                        handler.CookieContainer = cookies;
+                        handler.CookieContainer = new System.Net.CookieContainer();
                         using (var response = await client.GetAsync(apiCall, cancellationToken).ConfigureAwait(false))
                         {
-                            var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                            return result;
+                            return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                         }
                     }
                     catch (OperationCanceledException ocEx)
@@ -68,9 +66,7 @@ namespace QuaraTo
             list.Add(new AllergenModel_Old { Id = 110, AllergenName = "Soy", AllergenImage = "soy", DisplayOrder = 10 });
 
             // Shaped as the server's answer: {"data":[{"_id","name","order"}]}.
-            var returnedlist = Newtonsoft.Json.Linq.JObject.FromObject(new { data = list.ConvertAll(a => new { _id = a.Id.ToString(), name = a.AllergenName, order = a.DisplayOrder }) });
-
-            return returnedlist;
+            return Newtonsoft.Json.Linq.JObject.FromObject(new { data = list.ConvertAll(a => new { _id = a.Id.ToString(), name = a.AllergenName, order = a.DisplayOrder }) });
         }
 
         public void Dispose()

@@ -21,8 +21,7 @@ namespace QuaraTo
                     {
                         using (var response = await client.GetAsync(apiCall, cancellationToken).ConfigureAwait(false))
                         {
-                            var result = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                            return result;
+                            return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                         }
                     }
                     catch (OperationCanceledException ocEx)

@@ -178,9 +178,7 @@ namespace QuaraTo
                     };
 
                     // Take a photo
-                    var selectedFile = await CrossMedia.Current.TakePhotoAsync(mediaOptions);
-
-                    _selectedFile = selectedFile;
+                    _selectedFile = await CrossMedia.Current.TakePhotoAsync(mediaOptions);
                 }
                 else
                 {
@@ -191,9 +189,7 @@ namespace QuaraTo
                         CompressionQuality = 80
                     };
 
-                    var selectedFile = await CrossMedia.Current.PickPhotoAsync(pickSettings);
-
-                    _selectedFile = selectedFile;
+                    _selectedFile = await CrossMedia.Current.PickPhotoAsync(pickSettings);
                 }
 
                 // Null means the user backed out of the camera or the picker.

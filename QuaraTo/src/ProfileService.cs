@@ -44,7 +44,7 @@ namespace QuaraTo
                 {
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
                 }
-                var url = QuaraToApp.ApiBaseUrl + $"/api/v1/profile";
+                var url = QuaraToApp.ApiBaseUrl + "/api/v1/profile";
                 var uri = $"{url}{query}";
 
                 try
@@ -87,8 +87,7 @@ namespace QuaraTo
 
             using (var client = new HttpClient(handler))
             {
-                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/profile";
-                var uri = $"{request}";
+                var uri = QuaraToApp.ApiBaseUrl + "/api/v1/profile";
 
                 // Serialized with default settings, so null members go out as explicit JSON nulls,
                 // unlike PostProfileAsync.
@@ -122,8 +121,7 @@ namespace QuaraTo
 
             using (var client = new HttpClient(handler))
             {
-                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/profile";
-                var uri = $"{request}";
+                var uri = QuaraToApp.ApiBaseUrl + "/api/v1/profile";
 
                 // Null and default-valued members are left out, so fields like 0, false or null
                 // are not sent and the server keeps its stored values; indenting only changes
@@ -330,8 +328,7 @@ namespace QuaraTo
                 try
                 {
                     // A fresh container per call means no cookies carry over between requests.
-                    var cookieCollection = new CookieContainer();
-                    handler.CookieContainer = cookieCollection;
+                    handler.CookieContainer = new CookieContainer();
 
                     using (var response = await client.GetAsync(uri, cancellationToken).ConfigureAwait(false))
                     {

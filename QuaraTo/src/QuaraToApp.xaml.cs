@@ -219,7 +219,7 @@ namespace QuaraTo
 			// returns, even though its Task is not awaited.
 			InitServices();
 
-			var oneSignal = Com.OneSignal.OneSignal.Current.StartInit("YOUR_ONESIGNAL_APP_ID").EndInit();
+			Com.OneSignal.OneSignal.Current.StartInit("YOUR_ONESIGNAL_APP_ID").EndInit();
 
 			InitSocial();
 			InitGoogleAnalytics ();
@@ -671,8 +671,7 @@ namespace QuaraTo
 					// The full allergen list is fetched here if needed, because the order filter
 					// below relies on it.
 					if(QuaraToApp.QuaraToAllergensAll == null) {
-						var all = await QuaraToApp.AllergenService.GetAllergensAsync("");
-						QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(all);
+						QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(await QuaraToApp.AllergenService.GetAllergensAsync(""));
 					} 
 							
 					foreach (var allergen in savedProfile.AllergensList)
@@ -731,8 +730,7 @@ namespace QuaraTo
 						MyProfileAllergens.Add(allergen.AllergenName);
 
 						if(QuaraToApp.QuaraToAllergensAll == null) {
-							var tempDto = await QuaraToApp.AllergenService.GetAllergensAsync("");
-							QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(tempDto);
+							QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(await QuaraToApp.AllergenService.GetAllergensAsync(""));
 						} 
 
 						// This uses the same order 999999 exclusion as LoadUserProfileOnStartup,
@@ -768,8 +766,7 @@ namespace QuaraTo
 				return async () =>
 				{
 					if(QuaraToApp.QuaraToAllergensAll == null) {
-						var tempDto = await QuaraToApp.AllergenService.GetAllergensAsync("");
-						QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(tempDto);
+						QuaraToApp.QuaraToAllergensAll = JOjbectToDtoConverter.ConvertToAllergens(await QuaraToApp.AllergenService.GetAllergensAsync(""));
 					}
 
 					return;

@@ -76,12 +76,10 @@ namespace QuaraTo
                 new NavigationSection("More", "droidmorered", () => {return morePage;})
             };
 
-            var dt = new DataTemplate(typeof(NavigationDrawerViewCell));
-
             var listView = new ListView
             {
                 ItemsSource = pageData,
-                ItemTemplate = dt,
+                ItemTemplate = new DataTemplate(typeof(NavigationDrawerViewCell)),
                 SeparatorVisibility = SeparatorVisibility.None
             };
 

@@ -470,13 +470,12 @@ namespace QuaraTo
             else
             {
                 // An allergen not yet in the list is added already selected.
-                AllergenDetailDto ad = new AllergenDetailDto()
+                SelectedAllergens.Add(new AllergenDetailDto()
                 {
                     IsSelected = true,
                     AllergenName = allergenVM.AllergenName
 
-                };
-                SelectedAllergens.Add(ad);
+                });
             }
 
         }
@@ -593,14 +592,12 @@ namespace QuaraTo
                 foreach (var allergen in QuaraToApp.MySearchAllergens)
                 {
 
-                    AllergenDetailDto ad = new AllergenDetailDto()
+                    SelectedAllergens.Add(new AllergenDetailDto()
                     {
                         IsSelected = true,
                         AllergenName = allergen
 
-                    };
-
-                    SelectedAllergens.Add(ad);
+                    });
 
                 }
 
@@ -615,14 +612,12 @@ namespace QuaraTo
                 foreach (var allergen in profile.AllergensList)
                 {
 
-                    AllergenDetailDto ad = new AllergenDetailDto()
+                    SelectedAllergens.Add(new AllergenDetailDto()
                     {
                         IsSelected = true,
                         AllergenName = allergen.AllergenName
 
-                    };
-
-                    SelectedAllergens.Add(ad);
+                    });
 
                 }
 

@@ -26,8 +26,7 @@ namespace QuaraTo
 
             using (var client = new HttpClient(handler))
             {
-                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/recognition/rewards";
-                var uri = $"{request}";
+                var uri = QuaraToApp.ApiBaseUrl + "/api/v1/recognition/rewards";
 
                 try
                 {
@@ -61,8 +60,7 @@ namespace QuaraTo
                 if (string.IsNullOrEmpty(urlThatWasSharedByUser))
                     return null;
 
-                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/recognition/share";
-                var uri = $"{request}";
+                var uri = QuaraToApp.ApiBaseUrl + "/api/v1/recognition/share";
 
                 // Builds a body like {"Item":"<url>"}; the property name Item is what goes on the
                 // wire, so renaming the anonymous member changes the payload.

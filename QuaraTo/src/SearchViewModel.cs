@@ -190,8 +190,6 @@ namespace QuaraTo
 			}
 			else if (SearchLocation.Length > 0)
 			{
-				var g = new Geocoder();
-
 				// GeocodeSearchLocationAsync never throws out to here: it returns a default Position (0,0) when
 				// geocoding fails or finds nothing, and that position is still passed on to the
 				// results page.
@@ -267,20 +265,18 @@ namespace QuaraTo
 				// Matches a 5-digit ZIP or ZIP+4 such as "12345" or "12345-6789"; the outcome is
 				// computed but does not change the lookup.
 				const string pattern = @"^\d{5}(?:[-\s]\d{4})?$";
-				string locationSearchString = SearchLocation;
 				bool isZipCode = System.Text.RegularExpressions.Regex.Match(SearchLocation, pattern).Success;
 
-				var possiblePositions = await geocoder.GetPositionsForAddressAsync(locationSearchString).ConfigureAwait(false);
+				var possiblePositions = await geocoder.GetPositionsForAddressAsync(SearchLocation).ConfigureAwait(false);
 				if (possiblePositions.Any())
 				{
 					//search with normally with zip code or combo of city and state
 					var firstPossiblePosition = possiblePositions.FirstOrDefault();
-					var position = new Position
+					return new Position
 					{
 						Latitude = firstPossiblePosition.Latitude,
 						Longitude = firstPossiblePosition.Longitude
 					};
-					return position;
 				}
 				else
 				{

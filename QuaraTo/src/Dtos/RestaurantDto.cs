@@ -67,8 +67,7 @@ namespace QuaraTo.Dtos
                 // ["Peanut","Gluten"] builds "Peanut, Gluten, "; Trim drops the space, then
                 // TrimEnd drops the comma, giving "Peanut, Gluten". In the other order the comma
                 // would stay.
-                string sbToReturn = sb.ToString().Trim().TrimEnd(',');
-                return sbToReturn;
+                return sb.ToString().Trim().TrimEnd(',');
             }
         }
         public int flaggedCount { get; set; }

@@ -114,8 +114,7 @@ namespace QuaraTo.Services
                         // logging.
                         using (HttpResponseMessage response = await client.GetAsync(requestUrl, cancellationToken).ConfigureAwait(false))
                         {
-                            JObject restaurants = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                            return restaurants;
+                            return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                         }
                     }
                     catch (OperationCanceledException)
@@ -282,8 +281,7 @@ namespace QuaraTo.Services
 
                             if (response.IsSuccessStatusCode)
                             {
-                                JObject rs = JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
-                                return rs;
+                                return JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                             }
                         }
 
