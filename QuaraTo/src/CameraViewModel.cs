@@ -213,7 +213,7 @@ namespace QuaraTo
                 }
                 else
                 {
-                    FixOrientation = Device.RuntimePlatform == "iOS";
+                    FixOrientation = Device.RuntimePlatform == Device.iOS;
                 }
 
                 if (FixOrientation)

@@ -34,15 +34,15 @@ namespace QuaraTo
                 // Preferred restaurants get white icons unless overridePreferredPartner asks for
                 // the blue set used by everyone else.
                 if(model.IsPreferredRandomSelected){
-                    itemToReturn = isFavorite ? "favorite3icon256filledwhite" : "favorite3icon256white";
+                    itemToReturn = isFavorite ? ConstValues.ICON_PREFERREDPARTNER_FAVORITE_SELECTED : ConstValues.ICON_PREFERREDPARTNER_FAVORITE_UNSELECTED;
                     if (overridePreferredPartner)
                     {
-                        itemToReturn = isFavorite ? "favorite3icon256filledblue" : "favorite3icon256blue";
+                        itemToReturn = isFavorite ? ConstValues.ICON_FAVORITE_SELECTED : ConstValues.ICON_FAVORITE_UNSELECTED;
                     }
                 }
                 else
                 {
-                    itemToReturn = isFavorite ? "favorite3icon256filledblue" : "favorite3icon256blue";
+                    itemToReturn = isFavorite ? ConstValues.ICON_FAVORITE_SELECTED : ConstValues.ICON_FAVORITE_UNSELECTED;
                 }
             }
             catch(Exception){}

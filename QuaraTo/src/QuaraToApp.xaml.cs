@@ -381,11 +381,11 @@ namespace QuaraTo
 				(s, ev) => System.Diagnostics.Debug.WriteLine("[Analytics] Payload malformed!");
 
 
-			GoogleAnalytics.Current.Config.TrackingId = "YOUR_GA_TRACKING_ID";
+			GoogleAnalytics.Current.Config.TrackingId = ConstValues.GA_TRACKING_ID;
 
 			GoogleAnalytics.Current.Config.AppId = "com.quarato.quarato";
 			GoogleAnalytics.Current.Config.AppName = "QuaraTo";
-			GoogleAnalytics.Current.Config.AppVersion = "2.0.48";
+			GoogleAnalytics.Current.Config.AppVersion = ConstValues.VERSION_NUMBER;
 			GoogleAnalytics.Current.Config.ServiceCategoryName = "App";
 
 			GoogleAnalytics.Current.Config.InstallMessage = "install";
@@ -423,9 +423,9 @@ namespace QuaraTo
 		/// </summary>
 		void Init()
 		{
-			UrlSubDomain = "redirect";
-			UrlApiSubDomain = "redirect-api";
-			ApiBaseUrl = (System.Environment.GetEnvironmentVariable ("QUARATO_API_URL") ?? string.Format ("https://{0}.quarato.example", UrlApiSubDomain)).TrimEnd ('/');
+			UrlSubDomain = ConstValues.REDIRECT_URL;
+			UrlApiSubDomain = ConstValues.REDIRECT_API_URL;
+			ApiBaseUrl = (System.Environment.GetEnvironmentVariable ("QUARATO_API_URL") ?? string.Format (ConstValues.SERVER_BASE_URL, UrlApiSubDomain)).TrimEnd ('/');
 			GeocodeBaseUrl = (System.Environment.GetEnvironmentVariable ("QUARATO_GEOCODE_URL") ?? "https://maps.googleapis.com").TrimEnd ('/');
 		}
 
@@ -854,7 +854,7 @@ namespace QuaraTo
 					Settings.SearchAllergens = "";
 					// This resets the radius to its logged-out default. SetupPreferences copies it
 					// into QuaraToAppSettings on the next resume.
-					Settings.RadiusSelected = "20 miles";
+					Settings.RadiusSelected = ConstValues.DEFAULT_SEARCH_RADIUS;
 					Settings.LoggedInUserName = "";
 
 					LoginLandingPageIsActive = false;

@@ -152,7 +152,7 @@ namespace QuaraTo
 
 				// On Android the pin is handed to the map's own RestaurantPin property; other
 				// platforms add it to Pins and centre a 1-mile region on it.
-				if (Device.RuntimePlatform == "Android")
+				if (Device.RuntimePlatform == Device.Android)
 				{
 					MyMap.RestaurantPin = restaurantPin;
 

@@ -93,16 +93,16 @@ namespace QuaraTo
             dataLoading = true;
             // The page size is 25, and skip moves forward before each request, so the first extra
             // page asks for items 25-49.
-            this.skip = this.skip + 25;
+            this.skip = this.skip + ConstValues.RESTAURANTLISTING_TAKE_AMOUNT;
 
             vm.SortTypeChanged = false;
             Device.OnPlatform(iOS: () =>
             {
-                vm.LoadRestaurants(this.skip, 25, vm.SortType);
+                vm.LoadRestaurants(this.skip, ConstValues.RESTAURANTLISTING_TAKE_AMOUNT, vm.SortType);
             },
             Android: async () =>
             {
-                await vm.LoadRestaurants(this.skip, 25, vm.SortType);
+                await vm.LoadRestaurants(this.skip, ConstValues.RESTAURANTLISTING_TAKE_AMOUNT, vm.SortType);
             });
         }
     }

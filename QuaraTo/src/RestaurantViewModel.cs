@@ -1614,11 +1614,11 @@ namespace QuaraTo
         /// </summary>
         public bool ProcessRandomlyPromotedPreferredPartner()
         {
-            this.RestaurantBorderColor = Color.FromHex("#FFFFFF");
-            this.RestaurantBackgroundColor = Color.FromHex("#003663");
-            this.RestaurantTextColor = Color.FromHex("#FFFFFF");
-            this.LinkTextColor = Color.FromHex("#FFFFFF");
-            this.RatingsOutlineColor = Color.FromHex("#FFFFFF");
+            this.RestaurantBorderColor = Color.FromHex(ConstValues.BORDERCOLOR_LISTING_PREFERRREDPARTNER);
+            this.RestaurantBackgroundColor = Color.FromHex(ConstValues.BACKGROUNDCOLOR_LISTING_PREFERRREDPARTNER);
+            this.RestaurantTextColor = Color.FromHex(ConstValues.TEXTCOLOR_LISTING_PREFERRREDPARTNER);
+            this.LinkTextColor = Color.FromHex(ConstValues.LINKCOLOR_LISTING_PREFERRREDPARTNER);
+            this.RatingsOutlineColor = Color.FromHex(ConstValues.OUTLINECOLOR_LISTING_PREFERRREDPARTNER);
 
             this.OpenTableImage = "opentable";
             this.ViewMenuImage = "book15icon256white";
@@ -1635,11 +1635,11 @@ namespace QuaraTo
         /// </summary>
         public bool ProcessNormalReviewedListing()
         {
-            this.RestaurantBorderColor = Color.FromHex("#DCEDF8");
-            this.RestaurantBackgroundColor = Color.FromHex("#F6FBFE");
-            this.RestaurantTextColor = Color.FromHex("#003663");
-            this.LinkTextColor = Color.FromHex("#B81920");
-            this.RatingsOutlineColor = Color.FromHex("#003663");
+            this.RestaurantBorderColor = Color.FromHex(ConstValues.BORDERCOLOR_LISTING_NORMAL);
+            this.RestaurantBackgroundColor = Color.FromHex(ConstValues.BACKGROUNDCOLOR_LISTING_NORMAL);
+            this.RestaurantTextColor = Color.FromHex(ConstValues.TEXTCOLOR_LISTING_NORMAL);
+            this.LinkTextColor = Color.FromHex(ConstValues.LINKCOLOR_LISTING_NORMAL);
+            this.RatingsOutlineColor = Color.FromHex(ConstValues.OUTLINECOLOR_LISTING_NORMAL);
             this.OpenTableImage = "opentable";
             this.ViewMenuImage = "book15icon256blue";
             this.RateNowImage = "star2icon256_blue";

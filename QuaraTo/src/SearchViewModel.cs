@@ -358,7 +358,7 @@ namespace QuaraTo
 		{
 			get
 			{
-				return TimeSpan.FromHours(24);
+				return TimeSpan.FromHours(ConstValues.HOURS_UNTIL_SEARCH_ALLERGEN_SESSION_EXPIRES);
 			}
 		}
 
@@ -417,7 +417,7 @@ namespace QuaraTo
 			}
 			else
 			{
-				Settings.RadiusSelected = "20 miles";
+				Settings.RadiusSelected = ConstValues.DEFAULT_SEARCH_RADIUS;
 				RadiusSelected = Settings.RadiusSelected;
 			}
 

@@ -48,7 +48,7 @@ namespace QuaraTo
 		/// <summary>
 		/// Stored as display text with its unit included, not as a number.
 		/// </summary>
-		static readonly string RadiusSelectedDefault = "20 miles";
+		static readonly string RadiusSelectedDefault = ConstValues.DEFAULT_SEARCH_RADIUS;
 		public static string RadiusSelected
 		{
 			get => Preferences.Get(RadiusSelectedKey, RadiusSelectedDefault);

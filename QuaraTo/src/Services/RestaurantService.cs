@@ -334,7 +334,7 @@ namespace QuaraTo.Services
                         // The result is biased so that results within the viewport are preferred.
                         // The result is restricted so that only results within the viewport are returned.
                         requestUrl = string.Format(QuaraToApp.GeocodeBaseUrl + "/maps/api/geocode/json?address="
-                            + Uri.EscapeDataString(SearchLocation) + ",us&key=YOUR_GOOGLE_API_KEY");
+                            + Uri.EscapeDataString(SearchLocation) + ConstValues.GOOGLE_API_URL_2);
 
                         //for Google Search ZipCode turn exact search on
                         //   https://developers.google.com/maps/documentation/geocoding/intro#required-parameters
@@ -345,7 +345,7 @@ namespace QuaraTo.Services
                             // Only zip codes keep the ",us" suffix from the first URL; any other
                             // text is sent as typed, escaped for the query.
                             requestUrl = string.Format(QuaraToApp.GeocodeBaseUrl + "/maps/api/geocode/json?address="
-                                + Uri.EscapeDataString(SearchLocation) + "&key=YOUR_GOOGLE_API_KEY");
+                                + Uri.EscapeDataString(SearchLocation) + "&" + ConstValues.GOOGLE_API_URL_3);
                         }
 
                         using (HttpResponseMessage response = await client.GetAsync(requestUrl, cancellationToken).ConfigureAwait(false))
