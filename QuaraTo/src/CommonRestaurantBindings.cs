@@ -143,7 +143,7 @@ namespace QuaraTo
 								if (review.markedHelpfulBy != null && review.markedHelpfulBy.Count > 0)
 								{
 									// Only the first matching thanks supplies the date shown.
-									var myReviewMarkedAsHelful = review.markedHelpfulBy?.Where((x => x.username == profileModel.Username));
+									var myReviewMarkedAsHelful = review.markedHelpfulBy?.Where(x => x.username == profileModel.Username);
 
 									if (myReviewMarkedAsHelful.Any())
 									{

@@ -112,7 +112,7 @@ namespace QuaraTo
             QuaraToApp.LostOurNav.PushModalAsync<RegisterUserViewModel>((vm, page) => { vm.TaskCompletionSource = tcs; vm.IsSocialLogin = true; vm.FirstName = oauthResponse.FirstName; vm.LastName = oauthResponse.LastName; vm.EmailAddress = oauthResponse.EmailAddress; vm.Provider = oauthResponse.Provider; vm.Token = oauthResponse.AccessToken; vm.Secret = oauthResponse.Secret;
                 // The avatar is copied, and AvatarOption set to "social", only when the provider
                 // sent a non-empty one.
-                if (oauthResponse.Avatar.Length > 0) { vm.AvatarOption = "social"; vm.Avatar = oauthResponse.Avatar; }; }, true);
+                if (oauthResponse.Avatar.Length > 0) { vm.AvatarOption = "social"; vm.Avatar = oauthResponse.Avatar; } }, true);
             return tcs.Task;
         }
 

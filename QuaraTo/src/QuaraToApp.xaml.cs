@@ -323,12 +323,12 @@ namespace QuaraTo
 			// ["Peanut", "Milk"], while "," trims to empty and gives an empty list.
 			if (Settings.SearchAllergens.Length > 0)
 			{
-				var tempString = Settings.SearchAllergens.TrimEnd(Convert.ToChar(","));
+				var tempString = Settings.SearchAllergens.TrimEnd(',');
 				if (!string.IsNullOrEmpty(tempString))
 				{
 			    // Split on a non-empty string always returns at least one entry. Empty entries
 			    // between doubled commas, as in "a,,b", are kept.
-			    List<string> savedSearchAllergens = new List<string>(tempString.Split(Convert.ToChar(",")).ToList());
+			    List<string> savedSearchAllergens = new List<string>(tempString.Split(',').ToList());
 			    if (savedSearchAllergens != null && savedSearchAllergens.Count > 0)
 			    {
 			        MySearchAllergens = savedSearchAllergens;

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace QuaraTo
 {
     /// <summary>
-    /// Named unlike its file; pairs a rating string with an image.
+    /// Pairs a rating string with an image.
     /// </summary>
     public class RestaurantAllergy
     {

@@ -126,11 +126,11 @@ namespace QuaraTo
                             HelpfulLink = linkItem,
                             ReferencePage = "Search Page"
                         };
-                        Color linkColor = (Color.FromHex("B81920"));
+                        Color linkColor = Color.FromHex(ConstValues.LINKCOLOR_LISTING_NORMAL);
                         // Preferred partners get white text instead of the usual red.
                         if (linkItem.IsPreferredPartner == true)
                         {
-                            linkColor = (Color.White);
+                            linkColor = Color.White;
                         }
                         // On phones the title is broken into lines of about 25 characters; on
                         // other devices it stays as given.

@@ -311,9 +311,9 @@ namespace QuaraTo
 
 			PrimarySearchViewOpacity = AllergensAndIntolerancesVisibility ? 0 : 1;
 
-			SearchViewEnabled = SearchViewEnabled ? false : true;
+			SearchViewEnabled = !SearchViewEnabled;
 
-			AllergensAndIntolerancesBackgroundVisibility = AllergensAndIntolerancesBackgroundVisibility ? false : true;
+			AllergensAndIntolerancesBackgroundVisibility = !AllergensAndIntolerancesBackgroundVisibility;
 		}
 
 		public Command AllergenSelectedVMCommand
@@ -400,7 +400,7 @@ namespace QuaraTo
 			GoogleAnalytics.Current.Tracker.SendView("SearchPage");
 
 			// Counts as logged in only when a non-empty bearer token is stored.
-			var isLoggedIn = (QuaraToApp.QuaraToAppSettings != null && QuaraToApp.QuaraToAppSettings.BearerAccessToken != null && QuaraToApp.QuaraToAppSettings.BearerAccessToken.Length > 0) ? true : false;
+			var isLoggedIn = QuaraToApp.QuaraToAppSettings != null && QuaraToApp.QuaraToAppSettings.BearerAccessToken != null && QuaraToApp.QuaraToAppSettings.BearerAccessToken.Length > 0;
 
 			// We're on the search page, so we don't want to show the greeting popup if we happen to be waiting for it
 			QuaraToApp.LoginLandingPageIsActive = false;
