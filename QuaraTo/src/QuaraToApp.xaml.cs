@@ -545,7 +545,7 @@ namespace QuaraTo
 
 			locator.PositionChanged += (object sender, PositionEventArgs e) =>
 			{
-				updateGPSDataList(e.Position);
+				UpdateLastKnownPosition(e.Position);
 			};
 
 			locator.PositionError += (object sender, PositionErrorEventArgs e) =>
@@ -596,7 +596,7 @@ namespace QuaraTo
 
 			locator.PositionChanged += (object sender, PositionEventArgs e) =>
 			{
-				updateGPSDataList(e.Position);
+				UpdateLastKnownPosition(e.Position);
 			};
 
 			locator.PositionError += (object sender, PositionErrorEventArgs e) =>
@@ -625,10 +625,10 @@ namespace QuaraTo
 		}
 
 		/// <summary>
-		/// Updates the GP sdata list.
+		/// Keeps the position as the last known one.
 		/// </summary>
 		/// <param name="position">Position.</param>
-		async void updateGPSDataList(Position position)
+		async void UpdateLastKnownPosition(Position position)
 		{
 			try
 			{
