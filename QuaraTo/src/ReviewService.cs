@@ -56,8 +56,8 @@ namespace QuaraTo
             using (var handler = new NativeMessageHandler())
             using (var client = new HttpClient(handler))
             {
-                var request = QuaraToApp.ApiBaseUrl + $"/api/v1/review/{action}";
-                var uri = $"{request}?restaurantid={Uri.EscapeDataString(restaurantid ?? "")}&reviewer={Uri.EscapeDataString(reviewer ?? "")}&date={Uri.EscapeDataString(reviewDate.ToString("o", CultureInfo.InvariantCulture))}";
+                var url = QuaraToApp.ApiBaseUrl + $"/api/v1/review/{action}";
+                var uri = $"{url}?restaurantid={Uri.EscapeDataString(restaurantid ?? "")}&reviewer={Uri.EscapeDataString(reviewer ?? "")}&date={Uri.EscapeDataString(reviewDate.ToString("o", CultureInfo.InvariantCulture))}";
 
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", bearer_access_token);
 
