@@ -6,8 +6,9 @@ using Xamarin.Forms;
 namespace QuaraTo
 {
     /// <summary>
-    /// Builds link views from ItemsSource. When LayoutMode is "Listing", it makes up to three columns of
-    /// three links each. Otherwise it makes one label per link, with a divider between them.
+    /// Builds link views from ItemsSource. When LayoutMode is "Listing", it makes up to three
+    /// columns of three links each. Otherwise it makes one label per link, with a divider between
+    /// them.
     /// </summary>
     public class RestaurantLinksStackLayout : StackLayout
     {

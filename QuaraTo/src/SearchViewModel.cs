@@ -190,9 +190,9 @@ namespace QuaraTo
 			}
 			else if (SearchLocation.Length > 0)
 			{
-				// GeocodeSearchLocationAsync never throws out to here: it returns a default Position (0,0) when
-				// geocoding fails or finds nothing, and that position is still passed on to the
-				// results page.
+				// GeocodeSearchLocationAsync never throws out to here: it returns a default Position
+				// (0,0) when geocoding fails or finds nothing, and that position is still passed on
+				// to the results page.
 				var positions = await Task.WhenAll(GeocodeSearchLocationAsync());
 				var goToNextPage = await DisplaySearchResultsPageAsync(positions.FirstOrDefault());
 				ProcessSearchResultAction(goToNextPage, positions.FirstOrDefault());
